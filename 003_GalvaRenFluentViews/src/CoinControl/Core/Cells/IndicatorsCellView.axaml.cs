@@ -1,0 +1,12 @@
+using Avalonia.Controls;
+
+namespace GalvaRen.Fluent.Views.CoinControl.Core.Cells;
+
+public partial class IndicatorsCellView : UserControl
+{
+	public IndicatorsCellView()
+	{
+		// Loads the XAML; its compiled bindings expect a CoinControlItemViewModelBase DataContext.
+		InitializeComponent();
+	}
+}
