@@ -264,7 +264,8 @@ public static class Builtins
 
         // ---- characters ----
         Define("char->integer", 1, a => Num.FromInt(Ch(a[0])));
-        Define("integer->char", 1, a => new Character((char)Idx(a[0])));
+        Define("integer->char", 1, a => Idx(a[0]) is var n and >= 0 and <= 0xFFFF
+            ? new Character((char)n) : throw new SchemeException("integer->char: not a character code"));
         Define("char-upcase", 1, a => new Character(char.ToUpperInvariant(Ch(a[0]))));
         Define("char-downcase", 1, a => new Character(char.ToLowerInvariant(Ch(a[0]))));
         Define("char-alphabetic?", 1, a => Bool(char.IsLetter(Ch(a[0]))));
@@ -441,7 +442,7 @@ public static class Builtins
             var produced = Interpreter.Apply(a[0], []);
             // A non-multiple result is passed to the consumer as one argument.
             return Interpreter.Apply(a[1],
-                produced is MultipleValues mv ? mv.Values : [produced]);
+                produced is MultipleValues mv ? (Value[])mv.Values.Clone() : [produced]);
         });
 
         // The simplest rational inside the requested error bound.

@@ -73,10 +73,25 @@ public static class Num
     public static double ToDouble(Number n) => n switch
     {
         IntegerNumber i => (double)i.Value,
-        RationalNumber q => (double)q.Numerator / (double)q.Denominator,
+        RationalNumber q => RatioToDouble(q.Numerator, q.Denominator),
         RealNumber r => r.Value,
         _ => throw new SchemeException("not a number"),
     };
+
+    /// <summary>
+    /// Converting the parts first would give infinity over infinity for parts beyond the double
+    /// range, so the ratio is divided down to a 63- or 64-bit quotient and scaled back by the same
+    /// power of two. A nonzero remainder is kept as the lowest bit, so the ulong conversion rounds
+    /// as the exact ratio would.
+    /// </summary>
+    private static double RatioToDouble(BigInteger num, BigInteger den)
+    {
+        var abs = BigInteger.Abs(num);
+        var shift = (int)(den.GetBitLength() - abs.GetBitLength()) + 63;
+        var q = BigInteger.DivRem(shift >= 0 ? abs << shift : abs, shift >= 0 ? den : den << -shift, out var r);
+        var d = Math.ScaleB((double)(ulong)(r.IsZero ? q : q | 1), -shift);
+        return num.Sign < 0 ? -d : d;
+    }
 
     public static Number ToInexact(Number n) => n is RealNumber ? n : new RealNumber(ToDouble(n));
 
@@ -301,7 +316,7 @@ public static class Num
     public static string Format(Number n) => n switch
     {
         IntegerNumber i => i.Value.ToString(System.Globalization.CultureInfo.InvariantCulture),
-        RationalNumber q => $"{q.Numerator}/{q.Denominator}",
+        RationalNumber q => string.Create(System.Globalization.CultureInfo.InvariantCulture, $"{q.Numerator}/{q.Denominator}"),
         RealNumber r => FormatReal(r.Value),
         _ => "?",
     };

@@ -620,8 +620,9 @@ public static class Interpreter
         Env frame = new Env(env);
         foreach (Value b in SExpr.Iterate(Nth(args, 0)))
         {
-            // Each init sees the bindings before it, all held in this one frame.
-            frame.Define(BindingName(b), Eval(BindingInit(b), frame));
+            // Each binding gets a frame of its own inside the ones before it, so its init sees them
+            // and a closure made earlier keeps its variable when a later binding reuses the name.
+            frame = new Env(frame, [BindingName(b)], [Eval(BindingInit(b), frame)]);
         }
 
         return Goto(Sequence(SExpr.Cdr(args), frame), frame);

@@ -7,7 +7,7 @@ public static class Macros
     public static Macro FromSyntaxRules(Value spec)
     {
         Value[] items = SExpr.ToArray(spec);
-        if (items == null || items.Length < 2 || !(items[0] is Symbol { Name: "syntax-rules" }))
+        if (items == null || items.Length < 2 || !Hygiene.NameIs(items[0], "syntax-rules"))
             throw new SchemeException("define-syntax: only syntax-rules transformers are supported");
         string[] literals = SExpr.Iterate(items[1]).Select(v => ((Symbol)v).Name).ToArray();
         (Value Pattern, Value Template)[] rules = items[2..].Select(r => { var p = SExpr.ToArray(r); return (p[0], p[1]); }).ToArray();
@@ -31,7 +31,7 @@ public static class Macros
     static bool Match(Value pat, Value input, HashSet<string> lits, Dictionary<string, object> binds) => pat switch
     {
         Symbol { Name: "_" } => true,
-        Symbol s when lits.Contains(s.Name) => input is Symbol t && t.Name == s.Name,
+        Symbol s when lits.Contains(s.Name) => Hygiene.NameIs(input, Hygiene.Base(s.Name)),
         Symbol s => Bind(binds, s.Name, input),
         Pair => MatchList(pat, input, lits, binds),
         Nil => input is Nil,

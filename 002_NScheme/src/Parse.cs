@@ -31,7 +31,7 @@ public static class Parse
     }
 
     static Parser<T[]> Many1<T>(Parser<T> parser) =>
-        Then(parser, Many(parser)).Map(x => [x.Item1, .. x.Item2]);
+        Then(parser, Many(parser)).Map(x => (T[])[x.Item1, .. x.Item2]);
 
     /// <summary>
     /// Tries alternatives in order and returns the first success; when all fail the last failure is

@@ -53,6 +53,7 @@ public static class Tokenizer
             }
             if (c == '.' && (i + 1 >= chars.Length || IsDelimiter(chars[i + 1]))) { yield return (Dot, ++i); continue; }
             if (c == '"') { yield return (new StringToken(ReadString(ref i, chars)), i); continue; }
+            if (c == '|') throw new SchemeException("unexpected '|'");
 
             var text = ReadUntilDelimiter(ref i, chars);
             yield return (text switch

@@ -11,6 +11,7 @@ public class MainWindow : Window
 	public MainWindow()
 	{
 		InitializeComponent();
+		KeyDown += KeyDownHandler;
 	}
 
 	/// <summary>

@@ -12,4 +12,9 @@ public partial class CrashReportWindow : Window
 		// Compiled bindings in the markup expect a CrashReportWindowViewModel DataContext.
 		InitializeComponent();
 	}
+
+	private void InitializeComponent()
+	{
+		Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+	}
 }

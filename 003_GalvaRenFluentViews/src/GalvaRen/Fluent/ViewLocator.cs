@@ -1,0 +1,41 @@
+using Avalonia.Controls;
+using Avalonia.Controls.Templates;
+using GalvaRen.Fluent.ViewModels;
+
+namespace GalvaRen.Fluent;
+
+/// <summary>
+/// Shows view model GalvaRen.Fluent.ViewModels.X.FooViewModel with view GalvaRen.Fluent.Views.X.FooView.
+/// </summary>
+[StaticViewLocator]
+public class ViewLocator : IDataTemplate
+{
+	/// <summary>
+	/// The view models whose views the markup names otherwise.
+	/// </summary>
+	private static readonly Dictionary<string, string> Pairs = new()
+	{
+	};
+
+	public Control? Build(object? data)
+	{
+		var viewType = data is null ? null : FindViewType(data.GetType());
+		return viewType is null
+			? new TextBlock { Text = $"No view for {data?.GetType().FullName}" }
+			: (Control)Activator.CreateInstance(viewType)!;
+	}
+
+	public bool Match(object? data) => data is ViewModelBase;
+
+	public static Type? FindViewType(Type viewModelType)
+	{
+		var name = viewModelType.FullName!;
+		if (!Pairs.TryGetValue(name, out var viewName))
+		{
+			viewName = name.Replace(".ViewModels.", ".Views.");
+			viewName = viewName.EndsWith("ViewModel", StringComparison.Ordinal) ? viewName[..^"Model".Length] : viewName;
+		}
+
+		return viewModelType.Assembly.GetType(viewName);
+	}
+}

@@ -1,0 +1,25 @@
+namespace GalvaRen.Fluent.ViewModels.Navigation;
+
+/// <summary>
+/// The four navigation stacks of the main window.
+/// </summary>
+public class NavigationState
+{
+	public static NavigationState Instance { get; set; } = new();
+
+	public NavigationStack HomeScreen { get; } = new();
+
+	public DialogScreenViewModel DialogScreen { get; } = new();
+
+	public DialogScreenViewModel FullScreen { get; } = new();
+
+	public DialogScreenViewModel CompactDialogScreen { get; } = new();
+
+	public NavigationStack Navigate(NavigationTarget target) => target switch
+	{
+		NavigationTarget.HomeScreen => HomeScreen,
+		NavigationTarget.DialogScreen => DialogScreen,
+		NavigationTarget.FullScreen => FullScreen,
+		_ => CompactDialogScreen
+	};
+}

@@ -1,0 +1,9 @@
+namespace GalvaRen.Fluent.ViewModels.Navigation;
+
+public enum NavigationTarget
+{
+	HomeScreen,
+	DialogScreen,
+	FullScreen,
+	CompactDialogScreen
+}

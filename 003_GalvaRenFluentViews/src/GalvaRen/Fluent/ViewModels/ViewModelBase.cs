@@ -1,0 +1,7 @@
+using ReactiveUI;
+
+namespace GalvaRen.Fluent.ViewModels;
+
+public class ViewModelBase : ReactiveObject
+{
+}

@@ -1,0 +1,47 @@
+using Avalonia;
+using Avalonia.ReactiveUI;
+using GalvaRen.Fluent.CrashReport;
+using GalvaRen.Fluent.Helpers;
+using GalvaRen.Logging;
+using GalvaRen.Models;
+
+namespace GalvaRen.Fluent;
+
+public static class Program
+{
+	/// <summary>
+	/// Starts the program; with --crashreport=FILE it shows the serialized exception in that file instead.
+	/// </summary>
+	[STAThread]
+	public static int Main(string[] args)
+	{
+		Services.Initialize(args);
+		if (Services.GetArgument(args, "crashreport") is { } crashReportFile)
+		{
+			var exception = SerializableException.Deserialize(File.ReadAllText(crashReportFile));
+			Configure(AppBuilder.Configure(() => new CrashReportApp(exception))).StartWithClassicDesktopLifetime(args);
+			return 0;
+		}
+
+		try
+		{
+			Logger.LogInfo("Program started.");
+			BuildAvaloniaApp().StartWithClassicDesktopLifetime(args);
+			Logger.LogInfo("Program stopped.");
+			return 0;
+		}
+		catch (Exception ex)
+		{
+			AppLifetimeHelper.StartCrashReport(ex);
+			return 1;
+		}
+	}
+
+	public static AppBuilder BuildAvaloniaApp() => Configure(AppBuilder.Configure<App>());
+
+	private static AppBuilder Configure(AppBuilder builder) => builder
+		.UsePlatformDetect()
+		.WithInterFont()
+		.UseReactiveUI()
+		.AfterSetup(_ => Avalonia.Logging.Logger.Sink = new AvaloniaLogSink());
+}
