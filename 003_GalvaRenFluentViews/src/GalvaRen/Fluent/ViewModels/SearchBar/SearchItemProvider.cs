@@ -1,3 +1,5 @@
+using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Fluent.ViewModels.Scheme;
 using GalvaRen.Fluent.ViewModels.SearchBar.SearchItems;
 
 namespace GalvaRen.Fluent.ViewModels.SearchBar;
@@ -9,6 +11,6 @@ public static class SearchItemProvider
 {
 	public static IEnumerable<ISearchItem> GetItems()
 	{
-		yield break;
+		yield return new ActionableItem("Scheme Console", "Run Scheme scripts", () => RoutableViewModel.NavigateTo(new SchemeConsoleViewModel(), NavigationTarget.HomeScreen, NavigationMode.Clear), "Advanced", ["scheme", "console", "script", "repl", "lisp"]) { Icon = "entities_regular" };
 	}
 }
