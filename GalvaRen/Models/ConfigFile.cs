@@ -24,6 +24,12 @@ public abstract class ConfigFile
 		return config;
 	}
 
+	public void SaveAs(string filePath)
+	{
+		FilePath = filePath;
+		Save();
+	}
+
 	public void Save()
 	{
 		Directory.CreateDirectory(Path.GetDirectoryName(FilePath)!);

@@ -14,6 +14,6 @@ public class AddedWalletPageView : UserControl
 	/// </summary>
 	private void InitializeComponent()
 	{
-		global::Avalonia.Markup.Xaml.XamlLoader.Load(this);
+		global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
 	}
 }

@@ -11,4 +11,9 @@ public partial class CoinJoinProfilesView : UserControl
 		// Loads the XAML, whose compiled bindings require a CoinJoinProfilesViewModel DataContext.
 		InitializeComponent();
 	}
+
+	private void InitializeComponent()
+	{
+		Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+	}
 }

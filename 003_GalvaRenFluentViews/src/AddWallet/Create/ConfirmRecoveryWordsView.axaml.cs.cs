@@ -9,4 +9,9 @@ public partial class ConfirmRecoveryWordsView : UserControl
 		// Loads the paired markup; without this call the control shows nothing.
 		InitializeComponent();
 	}
+
+	private void InitializeComponent()
+	{
+		Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+	}
 }

@@ -13,4 +13,9 @@ public partial class WalletBackupTypeView : UserControl
 		// Loads the paired AXAML markup; without it the view renders empty.
 		InitializeComponent();
 	}
+
+	private void InitializeComponent()
+	{
+		Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+	}
 }

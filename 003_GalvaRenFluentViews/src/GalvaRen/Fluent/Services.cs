@@ -1,5 +1,6 @@
 using GalvaRen.Logging;
 using GalvaRen.Models;
+using GalvaRen.Wallets;
 using NBitcoin;
 
 namespace GalvaRen.Fluent;
@@ -17,6 +18,8 @@ public static class Services
 
 	public static UiConfig UiConfig { get; private set; } = new();
 
+	public static WalletManager WalletManager { get; private set; } = new("");
+
 	public static Network Network => Network.GetNetwork(Config.Network) ?? Network.Main;
 
 	public static void Initialize(string[] args)
@@ -26,6 +29,7 @@ public static class Services
 		Logger.Init(DataDir);
 		Config = ConfigFile.Load<PersistentConfig>(Path.Combine(DataDir, "Config.json"));
 		UiConfig = ConfigFile.Load<UiConfig>(Path.Combine(DataDir, "UiConfig.json"));
+		WalletManager = new WalletManager(DataDir);
 	}
 
 	public static string? GetArgument(string[] args, string name) =>

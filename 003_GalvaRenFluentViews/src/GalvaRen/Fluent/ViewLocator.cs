@@ -15,6 +15,7 @@ public class ViewLocator : IDataTemplate
 	/// </summary>
 	private static readonly Dictionary<string, string> Pairs = new()
 	{
+		["GalvaRen.Fluent.ViewModels.AddWallet.Create.NewWalletMultiShareOptionsViewModel"] = "GalvaRen.Fluent.Views.AddWallet.Create.MultiShareOptionsView",
 	};
 
 	public Control? Build(object? data)

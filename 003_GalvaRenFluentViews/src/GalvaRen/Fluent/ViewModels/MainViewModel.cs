@@ -1,5 +1,6 @@
 using System.Reactive.Linq;
 using Avalonia.Controls;
+using GalvaRen.Fluent.ViewModels.AddWallet;
 using GalvaRen.Fluent.ViewModels.NavBar;
 using GalvaRen.Fluent.ViewModels.Navigation;
 using GalvaRen.Fluent.ViewModels.SearchBar;
@@ -48,6 +49,12 @@ public class MainViewModel : ViewModelBase
 			.Subscribe(x => IsOobeBackgroundVisible = x);
 
 		NetworkBadgeName = Services.Network == Network.Main ? null : Services.Network.Name;
+
+		// A first start begins with adding a wallet.
+		if (NavBar.Wallets.Count == 0)
+		{
+			RoutableViewModel.NavigateTo(new AddWalletPageViewModel(), NavigationTarget.DialogScreen);
+		}
 	}
 
 	public WindowState WindowState

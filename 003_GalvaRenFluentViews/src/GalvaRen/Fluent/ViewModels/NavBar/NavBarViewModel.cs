@@ -1,5 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using GalvaRen.Fluent.ViewModels.AddWallet;
+using GalvaRen.Fluent.ViewModels.Navigation;
 using GalvaRen.Fluent.ViewModels.Wallets;
 using ReactiveUI;
 
@@ -14,9 +16,9 @@ public class NavBarViewModel : ViewModelBase
 
 	public NavBarViewModel()
 	{
-		var walletsDir = Path.Combine(Services.DataDir, "Wallets");
-		var names = Directory.Exists(walletsDir) ? Directory.GetFiles(walletsDir, "*.json") : [];
-		Wallets = new ObservableCollection<WalletViewModel>(names.Order().Select(name => new WalletViewModel(Path.GetFileNameWithoutExtension(name))));
+		Wallets = new ObservableCollection<WalletViewModel>(Services.WalletManager.GetWalletNames().Select(name => new WalletViewModel(name)));
+		Services.WalletManager.WalletAdded += (_, wallet) => Wallets.Add(new WalletViewModel(wallet.Name));
+		Actions.Add(new NavBarItemViewModel("Add Wallet", "add_circle_regular", ReactiveCommand.Create(() => RoutableViewModel.NavigateTo(new AddWalletPageViewModel(), NavigationTarget.DialogScreen))));
 	}
 
 	public ObservableCollection<WalletViewModel> Wallets { get; }

@@ -10,7 +10,7 @@ public class DialogScreenViewModel : NavigationStack
 	private bool _isDialogOpen;
 	private bool _showAlert;
 
-	public DialogScreenViewModel()
+	public DialogScreenViewModel(NavigationTarget target) : base(target)
 	{
 		// The dialog host closes the dialog (cancel on overlay press or Escape) by clearing IsDialogOpen.
 		this.WhenAnyValue(x => x.IsDialogOpen).Subscribe(open =>

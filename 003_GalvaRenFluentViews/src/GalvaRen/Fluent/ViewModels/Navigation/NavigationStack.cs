@@ -5,7 +5,7 @@ namespace GalvaRen.Fluent.ViewModels.Navigation;
 /// <summary>
 /// A stack of pages of which the top one is shown as CurrentPage.
 /// </summary>
-public class NavigationStack : ViewModelBase
+public class NavigationStack(NavigationTarget target) : ViewModelBase
 {
 	private readonly Stack<RoutableViewModel> _backStack = new();
 	private RoutableViewModel? _currentPage;
@@ -20,6 +20,7 @@ public class NavigationStack : ViewModelBase
 
 	public void To(RoutableViewModel page, NavigationMode mode = NavigationMode.Normal)
 	{
+		page.CurrentTarget = target;
 		if (mode == NavigationMode.Clear)
 		{
 			ClearStack();

@@ -7,13 +7,13 @@ public class NavigationState
 {
 	public static NavigationState Instance { get; set; } = new();
 
-	public NavigationStack HomeScreen { get; } = new();
+	public NavigationStack HomeScreen { get; } = new(NavigationTarget.HomeScreen);
 
-	public DialogScreenViewModel DialogScreen { get; } = new();
+	public DialogScreenViewModel DialogScreen { get; } = new(NavigationTarget.DialogScreen);
 
-	public DialogScreenViewModel FullScreen { get; } = new();
+	public DialogScreenViewModel FullScreen { get; } = new(NavigationTarget.FullScreen);
 
-	public DialogScreenViewModel CompactDialogScreen { get; } = new();
+	public DialogScreenViewModel CompactDialogScreen { get; } = new(NavigationTarget.CompactDialogScreen);
 
 	public NavigationStack Navigate(NavigationTarget target) => target switch
 	{

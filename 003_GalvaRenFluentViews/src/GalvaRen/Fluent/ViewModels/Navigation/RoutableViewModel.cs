@@ -94,13 +94,10 @@ public abstract class RoutableViewModel : ViewModelBase
 	public NavigationStack Navigate(NavigationTarget target) => NavigationState.Instance.Navigate(target);
 
 	/// <summary>
-	/// Shows a page on the given stack; the page keeps the target for its own Back and Cancel.
+	/// Shows a page on the given stack, which the page then uses for its own Back and Cancel.
 	/// </summary>
-	public static void NavigateTo(RoutableViewModel page, NavigationTarget target, NavigationMode mode = NavigationMode.Normal)
-	{
-		page.CurrentTarget = target;
+	public static void NavigateTo(RoutableViewModel page, NavigationTarget target, NavigationMode mode = NavigationMode.Normal) =>
 		NavigationState.Instance.Navigate(target).To(page, mode);
-	}
 
 	/// <summary>
 	/// Opens a dialog and returns its result to this page once the dialog closes.

@@ -1,0 +1,20 @@
+using System.Windows.Input;
+using GalvaRen.Fluent.ViewModels.Navigation;
+using ReactiveUI;
+
+namespace GalvaRen.Fluent.ViewModels.AddWallet;
+
+/// <summary>
+/// The way in to adding a wallet: create a new one, recover one, or use a hardware wallet.
+/// </summary>
+public class AddWalletPageViewModel : RoutableViewModel
+{
+	public AddWalletPageViewModel()
+	{
+		Title = "Add Wallet";
+		EnableCancel = true;
+		CreateWalletCommand = ReactiveCommand.Create(() => Navigate().To(new WalletNamePageViewModel(new WalletCreationOptions())));
+	}
+
+	public ICommand CreateWalletCommand { get; }
+}

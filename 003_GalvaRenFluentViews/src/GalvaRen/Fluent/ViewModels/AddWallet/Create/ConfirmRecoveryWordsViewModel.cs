@@ -1,0 +1,81 @@
+using System.Reactive.Linq;
+using System.Security.Cryptography;
+using GalvaRen.Fluent.ViewModels.Dialogs;
+using GalvaRen.Fluent.ViewModels.Dialogs.Base;
+using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Wallets;
+using ReactiveUI;
+
+namespace GalvaRen.Fluent.ViewModels.AddWallet.Create;
+
+/// <summary>
+/// Asks for a few of the backup words, in order, to prove they were written down.
+/// </summary>
+public class ConfirmRecoveryWordsViewModel : RoutableViewModel
+{
+	private const int ConfirmationCount = 3;
+
+	public ConfirmRecoveryWordsViewModel(WalletCreationOptions options)
+	{
+		Title = "Confirm Recovery Words";
+		EnableBack = true;
+		EnableCancel = true;
+
+		var words = options.BackupWords;
+		SelectedWords = Enumerable.Range(0, words.Length)
+			.OrderBy(_ => RandomNumberGenerator.GetInt32(int.MaxValue)).Take(ConfirmationCount).Order()
+			.Select(i => new ConfirmationWordViewModel(i + 1, words[i])).ToList();
+		WordList = words.Select((word, i) => new RecoveryWordViewModel(i + 1, word))
+			.OrderBy(_ => RandomNumberGenerator.GetInt32(int.MaxValue)).ToList();
+		Caption = $"Select the words #{string.Join(", #", SelectedWords.Select(w => w.Index))} in this order.";
+
+		foreach (var word in WordList)
+		{
+			word.WhenAnyValue(x => x.IsSelected).Where(selected => selected).Subscribe(_ => Pick(word));
+		}
+
+		var allConfirmed = Observable.Merge(SelectedWords.Select(w => w.WhenAnyValue(x => x.Text, x => x.HasError)))
+			.Select(_ => SelectedWords.All(w => w.IsConfirmed))
+			.StartWith(false);
+		NextCommand = ReactiveCommand.CreateFromTask(() => CreateWalletAsync(options), allConfirmed);
+	}
+
+	public IReadOnlyList<RecoveryWordViewModel> WordList { get; }
+
+	public IReadOnlyList<ConfirmationWordViewModel> SelectedWords { get; }
+
+	private void Pick(RecoveryWordViewModel word)
+	{
+		if (SelectedWords.FirstOrDefault(w => !w.IsConfirmed) is not { } slot)
+		{
+			word.IsSelected = false;
+			return;
+		}
+
+		slot.Text = word.Word;
+		slot.HasError = word.Word != slot.Expected;
+		word.HasError = slot.HasError;
+		word.IsEnabled = false;
+		word.IsSelected = !slot.HasError;
+	}
+
+	private async Task CreateWalletAsync(WalletCreationOptions options)
+	{
+		var password = await NavigateDialogAsync(new CreatePasswordDialogViewModel(), CurrentTarget);
+		if (password.Kind != DialogResultKind.Normal)
+		{
+			return;
+		}
+
+		IsBusy = true;
+		try
+		{
+			var wallet = await Task.Run(() => WalletKeys.Create(options.WalletName, options.GetMasterKey(password.Result!), password.Result!, Services.Network));
+			Navigate().To(new AddedWalletPageViewModel(wallet));
+		}
+		finally
+		{
+			IsBusy = false;
+		}
+	}
+}
