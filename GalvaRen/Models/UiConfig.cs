@@ -6,4 +6,6 @@ namespace GalvaRen.Models;
 public class UiConfig : ConfigFile
 {
 	public string WindowState { get; set; } = "Normal";
+
+	public string? LastSeenReleaseHighlights { get; set; }
 }

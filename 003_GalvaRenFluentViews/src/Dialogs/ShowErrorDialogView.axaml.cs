@@ -11,4 +11,9 @@ public partial class ShowErrorDialogView : UserControl
 		// Loads the paired XAML, whose bindings compile against ShowErrorDialogViewModel.
 		InitializeComponent();
 	}
+
+	private void InitializeComponent()
+	{
+		AvaloniaXamlLoader.Load(this);
+	}
 }

@@ -11,4 +11,9 @@ public partial class ReleaseHighlightsDialogView : UserControl
 		// DataContext.
 		InitializeComponent();
 	}
+
+	private void InitializeComponent()
+	{
+		AvaloniaXamlLoader.Load(this);
+	}
 }

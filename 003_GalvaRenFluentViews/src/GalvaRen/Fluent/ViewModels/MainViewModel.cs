@@ -1,5 +1,6 @@
 using System.Reactive.Linq;
 using Avalonia.Controls;
+using GalvaRen.Fluent.ViewModels.Dialogs.ReleaseHighlights;
 using GalvaRen.Fluent.ViewModels.NavBar;
 using GalvaRen.Fluent.ViewModels.Navigation;
 using GalvaRen.Fluent.ViewModels.SearchBar;
@@ -48,6 +49,8 @@ public class MainViewModel : ViewModelBase
 			.Subscribe(x => IsOobeBackgroundVisible = x);
 
 		NetworkBadgeName = Services.Network == Network.Main ? null : Services.Network.Name;
+
+		ReleaseHighlightsDialogViewModel.ShowOnNewVersion();
 	}
 
 	public WindowState WindowState
