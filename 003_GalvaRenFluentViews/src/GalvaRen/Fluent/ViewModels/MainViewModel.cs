@@ -1,6 +1,7 @@
 using System.Reactive.Linq;
 using Avalonia.Controls;
 using GalvaRen.Fluent.ViewModels.AddWallet;
+using GalvaRen.Fluent.ViewModels.Dialogs.ReleaseHighlights;
 using GalvaRen.Fluent.ViewModels.NavBar;
 using GalvaRen.Fluent.ViewModels.Navigation;
 using GalvaRen.Fluent.ViewModels.SearchBar;
@@ -50,11 +51,13 @@ public class MainViewModel : ViewModelBase
 
 		NetworkBadgeName = Services.Network == Network.Main ? null : Services.Network.Name;
 
-		// A first start begins with adding a wallet.
+		// A first start begins with adding a wallet; the release highlights show over it.
 		if (NavBar.Wallets.Count == 0)
 		{
 			RoutableViewModel.NavigateTo(new AddWalletPageViewModel(), NavigationTarget.DialogScreen);
 		}
+
+		ReleaseHighlightsDialogViewModel.ShowOnNewVersion();
 	}
 
 	public WindowState WindowState
