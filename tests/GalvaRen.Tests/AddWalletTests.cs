@@ -37,6 +37,7 @@ public class AddWalletTests
 		var name = $"Wallet {Guid.NewGuid():N}";
 		Services.WalletManager.Add(new WalletFile { Name = "Taken" + name });
 
+		main.NavBar.Actions.Single(a => a.Title == "Add Wallet").Command.Execute(null);
 		var namePage = Assert.IsType<AddWalletPageViewModel>(dialog.CurrentPage);
 		namePage.CreateWalletCommand.Execute(null);
 		var walletName = Assert.IsType<WalletNamePageViewModel>(dialog.CurrentPage);
