@@ -8,7 +8,11 @@ namespace GalvaRen.Wallets;
 /// </summary>
 public class WalletFile : ConfigFile
 {
+	public const int DefaultMinGapLimit = 20;
+
 	public string Name { get; set; } = "";
+
+	public WalletType Type { get; set; }
 
 	public string Network { get; set; } = "Main";
 
@@ -23,9 +27,33 @@ public class WalletFile : ConfigFile
 
 	public List<AddressKey> Keys { get; set; } = [];
 
+	/// <summary>
+	/// Labels given to transactions the wallet sent, by transaction id.
+	/// </summary>
+	public Dictionary<string, List<string>> TransactionLabels { get; set; } = [];
+
+	/// <summary>
+	/// What a transaction the wallet made was for, where its outputs don't tell (Cancellation, CPFP).
+	/// </summary>
+	public Dictionary<string, string> TransactionKinds { get; set; } = [];
+
 	public ScriptType PreferredScriptType { get; set; } = ScriptType.SegWit;
 
+	/// <summary>
+	/// How many unused addresses past the last used one are looked at for coins (set when recovering).
+	/// </summary>
+	public int MinGapLimit { get; set; } = DefaultMinGapLimit;
+
 	public CoinJoinSettings CoinJoin { get; set; } = new();
+}
+
+/// <summary>
+/// Normal: the file holds the encrypted master key; Hardware: watch-only, a hardware wallet holds the key.
+/// </summary>
+public enum WalletType
+{
+	Normal,
+	Hardware
 }
 
 public enum ScriptType

@@ -1,3 +1,5 @@
+using System.Reactive.Subjects;
+using GalvaRen.Blockchain;
 using GalvaRen.Logging;
 using GalvaRen.Models;
 using GalvaRen.Wallets;
@@ -19,6 +21,20 @@ public static class Services
 	public static UiConfig UiConfig { get; private set; } = new();
 
 	public static WalletManager WalletManager { get; private set; } = new("");
+
+	public static IBlockchain Blockchain { get; set; } = null!;
+
+	public static IFeeRateProvider FeeRateProvider { get; set; } = null!;
+
+	/// <summary>
+	/// The BTC/USD rate, refreshed from the exchange-rate provider.
+	/// </summary>
+	public static BehaviorSubject<decimal> UsdExchangeRate { get; } = new(0);
+
+	/// <summary>
+	/// Whether the last read from the Bitcoin backend worked.
+	/// </summary>
+	public static BehaviorSubject<bool> BackendStatus { get; } = new(false);
 
 	public static Network Network => Network.GetNetwork(Config.Network) ?? Network.Main;
 

@@ -16,6 +16,7 @@ public class ViewLocator : IDataTemplate
 	private static readonly Dictionary<string, string> Pairs = new()
 	{
 		["GalvaRen.Fluent.ViewModels.AddWallet.Create.NewWalletMultiShareOptionsViewModel"] = "GalvaRen.Fluent.Views.AddWallet.Create.MultiShareOptionsView",
+		["GalvaRen.Fluent.Models.Wallets.WalletModel"] = "GalvaRen.Fluent.Views.Wallets.Home.Tiles.WalletBalanceTileView",
 	};
 
 	public Control? Build(object? data)
@@ -26,7 +27,7 @@ public class ViewLocator : IDataTemplate
 			: (Control)Activator.CreateInstance(viewType)!;
 	}
 
-	public bool Match(object? data) => data is ViewModelBase;
+	public bool Match(object? data) => data is ViewModelBase || (data is not null && Pairs.ContainsKey(data.GetType().FullName!));
 
 	public static Type? FindViewType(Type viewModelType)
 	{

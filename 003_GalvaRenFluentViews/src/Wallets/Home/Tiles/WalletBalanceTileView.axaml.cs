@@ -9,4 +9,9 @@ public partial class WalletBalanceTileView : UserControl
 		// Loads the paired XAML markup; without it the tile has no content.
 		InitializeComponent();
 	}
+
+	private void InitializeComponent()
+	{
+		Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+	}
 }

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using GalvaRen.Fluent.ViewModels.AddWallet;
+using GalvaRen.Fluent.ViewModels.Login;
 using GalvaRen.Fluent.ViewModels.Navigation;
 using GalvaRen.Fluent.ViewModels.Wallets;
 using ReactiveUI;
@@ -16,8 +17,12 @@ public class NavBarViewModel : ViewModelBase
 
 	public NavBarViewModel()
 	{
-		Wallets = new ObservableCollection<WalletViewModel>(Services.WalletManager.GetWalletNames().Select(name => new WalletViewModel(name)));
-		Services.WalletManager.WalletAdded += (_, wallet) => Wallets.Add(new WalletViewModel(wallet.Name));
+		Wallets = new ObservableCollection<WalletViewModel>(Services.WalletManager.GetWalletNames().Select(name => new WalletViewModel(name, Services.WalletManager.Load(name).Type)));
+		Services.WalletManager.WalletAdded += (_, wallet) => Wallets.Add(new WalletViewModel(wallet.Name, wallet.Type));
+
+		// A wallet opens with its login page until its password has been given.
+		this.WhenAnyValue(x => x.SelectedWallet).WhereNotNull().Subscribe(wallet =>
+			RoutableViewModel.NavigateTo(wallet.IsLoggedIn ? wallet : new LoginViewModel(wallet), NavigationTarget.HomeScreen, NavigationMode.Clear));
 		Actions.Add(new NavBarItemViewModel("Add Wallet", "add_circle_regular", ReactiveCommand.Create(() => RoutableViewModel.NavigateTo(new AddWalletPageViewModel(), NavigationTarget.DialogScreen))));
 	}
 

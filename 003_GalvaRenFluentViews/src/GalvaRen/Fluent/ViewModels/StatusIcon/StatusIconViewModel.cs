@@ -1,3 +1,4 @@
+using System.Reactive.Linq;
 using ReactiveUI;
 
 namespace GalvaRen.Fluent.ViewModels.StatusIcon;
@@ -8,6 +9,11 @@ namespace GalvaRen.Fluent.ViewModels.StatusIcon;
 public class StatusIconViewModel : ViewModelBase
 {
 	private bool _isConnected;
+
+	public StatusIconViewModel()
+	{
+		Services.BackendStatus.ObserveOn(RxApp.MainThreadScheduler).Subscribe(x => IsConnected = x);
+	}
 
 	public bool IsConnected
 	{
