@@ -1,6 +1,8 @@
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
+using Avalonia.Styling;
+using GalvaRen.Fluent.Helpers;
 using GalvaRen.Fluent.ViewModels;
 using GalvaRen.Fluent.Views;
 
@@ -15,6 +17,19 @@ public class App : Application
 
 	public override void OnFrameworkInitializationCompleted()
 	{
+		ApplyTheme();
+		Services.ConfigChanged.Subscribe(name =>
+		{
+			if (name == nameof(Services.Config.DarkModeEnabled))
+			{
+				ApplyTheme();
+			}
+			else if (name == nameof(Services.Config.RunOnSystemStartup))
+			{
+				StartupHelper.Apply(Services.Config.RunOnSystemStartup);
+			}
+		});
+
 		if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
 		{
 			desktop.MainWindow = new MainWindow { DataContext = new MainViewModel() };
@@ -22,4 +37,6 @@ public class App : Application
 
 		base.OnFrameworkInitializationCompleted();
 	}
+
+	private void ApplyTheme() => RequestedThemeVariant = Services.Config.DarkModeEnabled ? ThemeVariant.Dark : ThemeVariant.Light;
 }

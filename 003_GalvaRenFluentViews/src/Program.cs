@@ -41,6 +41,8 @@ public static class Program
 
 	private static AppBuilder Configure(AppBuilder builder) => builder
 		.UsePlatformDetect()
+		.With(new X11PlatformOptions { RenderingMode = Services.Config.EnableGpu ? [X11RenderingMode.Glx, X11RenderingMode.Software] : [X11RenderingMode.Software] })
+		.With(new Win32PlatformOptions { RenderingMode = Services.Config.EnableGpu ? [Win32RenderingMode.AngleEgl, Win32RenderingMode.Software] : [Win32RenderingMode.Software] })
 		.WithInterFont()
 		.UseReactiveUI()
 		.AfterSetup(_ => Avalonia.Logging.Logger.Sink = new AvaloniaLogSink());

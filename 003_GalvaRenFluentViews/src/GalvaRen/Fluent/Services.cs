@@ -1,3 +1,5 @@
+using System.ComponentModel;
+using System.Reactive.Linq;
 using GalvaRen.Logging;
 using GalvaRen.Models;
 using GalvaRen.Wallets;
@@ -20,7 +22,20 @@ public static class Services
 
 	public static WalletManager WalletManager { get; private set; } = new("");
 
-	public static Network Network => Network.GetNetwork(Config.Network) ?? Network.Main;
+	/// <summary>
+	/// The settings as they were at start, against which a change that needs a restart is told.
+	/// </summary>
+	public static PersistentConfig StartConfig { get; private set; } = new();
+
+	public static bool IsRestartNeeded => Config.NeedsRestart(StartConfig);
+
+	/// <summary>
+	/// The name of each setting as it changes.
+	/// </summary>
+	public static IObservable<string?> ConfigChanged =>
+		Observable.FromEventPattern<PropertyChangedEventHandler, PropertyChangedEventArgs>(h => Config.PropertyChanged += h, h => Config.PropertyChanged -= h).Select(e => e.EventArgs.PropertyName);
+
+	public static Network Network { get; private set; } = Network.Main;
 
 	public static void Initialize(string[] args)
 	{
@@ -28,6 +43,9 @@ public static class Services
 		DataDir = GetArgument(args, "datadir") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".galvaren");
 		Logger.Init(DataDir);
 		Config = ConfigFile.Load<PersistentConfig>(Path.Combine(DataDir, "Config.json"));
+		Config.Override(args);
+		StartConfig = Config.Copy<PersistentConfig>();
+		Network = Network.GetNetwork(Config.Network) ?? Network.Main;
 		UiConfig = ConfigFile.Load<UiConfig>(Path.Combine(DataDir, "UiConfig.json"));
 		WalletManager = new WalletManager(DataDir);
 	}

@@ -12,8 +12,8 @@ public static class NotificationHelpers
 		NotificationManager = new WindowNotificationManager(host) { Position = NotificationPosition.BottomRight, MaxItems = 4 };
 	}
 
-	public static void Show(string title, string message, NotificationType type = NotificationType.Information)
+	public static void Show(string title, string message, NotificationType type = NotificationType.Information, Action? onClick = null)
 	{
-		NotificationManager?.Show(new Notification(title, message, type));
+		NotificationManager?.Show(new Notification(title, message, type, onClick is null ? null : TimeSpan.FromSeconds(10), onClick));
 	}
 }

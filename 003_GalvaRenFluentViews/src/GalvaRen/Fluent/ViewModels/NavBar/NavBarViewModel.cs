@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using GalvaRen.Fluent.ViewModels.AddWallet;
 using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Fluent.ViewModels.Settings;
 using GalvaRen.Fluent.ViewModels.Wallets;
 using ReactiveUI;
 
@@ -19,6 +20,7 @@ public class NavBarViewModel : ViewModelBase
 		Wallets = new ObservableCollection<WalletViewModel>(Services.WalletManager.GetWalletNames().Select(name => new WalletViewModel(name)));
 		Services.WalletManager.WalletAdded += (_, wallet) => Wallets.Add(new WalletViewModel(wallet.Name));
 		Actions.Add(new NavBarItemViewModel("Add Wallet", "add_circle_regular", ReactiveCommand.Create(() => RoutableViewModel.NavigateTo(new AddWalletPageViewModel(), NavigationTarget.DialogScreen))));
+		Actions.Add(new NavBarItemViewModel("Settings", "settings_regular", ReactiveCommand.Create(() => SettingsPageViewModel.Open())));
 	}
 
 	public ObservableCollection<WalletViewModel> Wallets { get; }

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
@@ -24,6 +25,16 @@ public class SearchBarViewModel : ViewModelBase
 		_items = items.ToList();
 		Items = new ReadOnlyObservableCollection<SearchItemGroup>(_groups);
 		this.WhenAnyValue(x => x.SearchText).Subscribe(Filter);
+		foreach (var item in _items.OfType<INotifyPropertyChanged>())
+		{
+			item.PropertyChanged += (_, e) =>
+			{
+				if (e.PropertyName == nameof(ISearchItem.IsShown))
+				{
+					Filter(SearchText);
+				}
+			};
+		}
 
 		ActivateFirstItemCommand = ReactiveCommand.Create(() =>
 		{
@@ -59,7 +70,7 @@ public class SearchBarViewModel : ViewModelBase
 	private void Filter(string text)
 	{
 		var terms = text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-		var matches = _items.Where(item => terms.All(term => item.Keywords.Prepend(item.Title).Any(k => k.Contains(term, StringComparison.OrdinalIgnoreCase))));
+		var matches = _items.Where(item => item.IsShown && terms.All(term => item.Keywords.Prepend(item.Title).Any(k => k.Contains(term, StringComparison.OrdinalIgnoreCase))));
 		_groups.ReplaceWith(matches.GroupBy(item => item.Category).Select(group => new SearchItemGroup(group.Key, group.ToList())));
 	}
 }

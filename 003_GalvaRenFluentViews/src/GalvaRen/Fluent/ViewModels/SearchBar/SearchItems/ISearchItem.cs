@@ -7,6 +7,11 @@ public interface ISearchItem
 	string Category { get; }
 
 	IEnumerable<string> Keywords { get; }
+
+	/// <summary>
+	/// Whether the item may show at all; the search bar filters again when this changes.
+	/// </summary>
+	bool IsShown => true;
 }
 
 public interface IContentSearchItem : ISearchItem

@@ -1,0 +1,5 @@
+namespace GalvaRen.Fluent.ViewModels.Settings;
+
+public class GeneralSettingsTabViewModel : SettingsTabViewModelBase
+{
+}

@@ -1,0 +1,7 @@
+namespace GalvaRen.Models;
+
+public enum TorMode
+{
+	Enabled,
+	Disabled
+}
