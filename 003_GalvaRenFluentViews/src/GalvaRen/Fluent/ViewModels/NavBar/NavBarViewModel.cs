@@ -3,6 +3,7 @@ using System.Windows.Input;
 using GalvaRen.Fluent.ViewModels.AddWallet;
 using GalvaRen.Fluent.ViewModels.Login;
 using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Fluent.ViewModels.Settings;
 using GalvaRen.Fluent.ViewModels.Wallets;
 using ReactiveUI;
 
@@ -24,6 +25,7 @@ public class NavBarViewModel : ViewModelBase
 		this.WhenAnyValue(x => x.SelectedWallet).WhereNotNull().Subscribe(wallet =>
 			RoutableViewModel.NavigateTo(wallet.IsLoggedIn ? wallet : new LoginViewModel(wallet), NavigationTarget.HomeScreen, NavigationMode.Clear));
 		Actions.Add(new NavBarItemViewModel("Add Wallet", "add_circle_regular", ReactiveCommand.Create(() => RoutableViewModel.NavigateTo(new AddWalletPageViewModel(), NavigationTarget.DialogScreen))));
+		Actions.Add(new NavBarItemViewModel("Settings", "settings_regular", ReactiveCommand.Create(() => SettingsPageViewModel.Open())));
 	}
 
 	public ObservableCollection<WalletViewModel> Wallets { get; }
