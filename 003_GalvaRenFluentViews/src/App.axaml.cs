@@ -32,6 +32,7 @@ public class App : Application
 
 		if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
 		{
+			Services.StartBackend();
 			desktop.MainWindow = new MainWindow { DataContext = new MainViewModel() };
 		}
 

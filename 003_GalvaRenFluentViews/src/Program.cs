@@ -23,6 +23,8 @@ public static class Program
 			return 0;
 		}
 
+		// An exception on another thread ends the program without passing the catch below.
+		AppDomain.CurrentDomain.UnhandledException += (_, e) => AppLifetimeHelper.StartCrashReport((Exception)e.ExceptionObject);
 		try
 		{
 			Logger.LogInfo("Program started.");

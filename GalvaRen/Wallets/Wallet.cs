@@ -8,6 +8,7 @@ namespace GalvaRen.Wallets;
 /// </summary>
 public class Wallet
 {
+	private readonly object _lock = new();
 	private readonly WalletManager _manager;
 	private ExtKey? _masterKey;
 
@@ -60,13 +61,72 @@ public class Wallet
 	/// <summary>
 	/// The first unused, unhidden key of the kind, derived if there is none yet.
 	/// </summary>
-	public AddressKey GetNextKey(ScriptType scriptType, bool isInternal) =>
-		File.Keys.Where(k => k.ScriptType == scriptType && k.IsInternal == isInternal && !k.IsUsed && !k.IsHidden).MinBy(k => k.Index)
-		?? DeriveKey(scriptType, isInternal);
+	public AddressKey GetNextKey(ScriptType scriptType, bool isInternal)
+	{
+		lock (_lock)
+		{
+			return File.Keys.Where(k => k.ScriptType == scriptType && k.IsInternal == isInternal && !k.IsUsed && !k.IsHidden).MinBy(k => k.Index)
+				?? DeriveKey(scriptType, isInternal);
+		}
+	}
 
 	public void Save() => File.Save();
 
+	/// <summary>
+	/// Every output that ever paid the wallet, spent or not.
+	/// </summary>
+	public IReadOnlyDictionary<OutPoint, WalletCoin> AllCoins { get; private set; } = new Dictionary<OutPoint, WalletCoin>();
+
+	/// <summary>
+	/// A transaction builder for spending the wallet's coins: the coins added, signing keys where the wallet holds them, replace-by-fee on.
+	/// </summary>
+	public TransactionBuilder CreateTransactionBuilder(IEnumerable<WalletCoin> coins)
+	{
+		var builder = Network.CreateTransactionBuilder();
+		builder.OptInRBF = true;
+		foreach (var coin in coins)
+		{
+			builder.AddCoins(coin.Coin);
+			if (!IsWatchOnly)
+			{
+				builder.AddKeys(GetPrivateKey(coin.Key));
+			}
+		}
+
+		return builder;
+	}
+
+	/// <summary>
+	/// Sends a signed transaction to the network, keeps its labels and kind, and reads the wallet again.
+	/// </summary>
+	public void Broadcast(Transaction transaction, IEnumerable<string>? labels = null, string? kind = null)
+	{
+		Chain.Broadcast(transaction);
+		var id = transaction.GetHash().ToString();
+		if (labels?.ToList() is { Count: > 0 } list)
+		{
+			File.TransactionLabels[id] = list;
+		}
+
+		if (kind is not null)
+		{
+			File.TransactionKinds[id] = kind;
+		}
+
+		Synchronize();
+	}
+
 	public void Synchronize()
+	{
+		lock (_lock)
+		{
+			SynchronizeLocked();
+		}
+
+		Synchronized?.Invoke(this, EventArgs.Empty);
+	}
+
+	private void SynchronizeLocked()
 	{
 		EnsureGap();
 		while (true)
@@ -83,7 +143,6 @@ public class Wallet
 		}
 
 		File.Save();
-		Synchronized?.Invoke(this, EventArgs.Empty);
 	}
 
 	private void Build(IReadOnlyList<ChainTransaction> chainTransactions, Dictionary<Script, AddressKey> scripts)
@@ -94,6 +153,7 @@ public class Wallet
 			.SelectMany(t => t.Transaction.Outputs.AsIndexedOutputs().Where(o => scripts.ContainsKey(o.TxOut.ScriptPubKey)).Select(o => (Tx: t, Output: o)))
 			.Select(x => new WalletCoin(new Coin(x.Output), scripts[x.Output.TxOut.ScriptPubKey], x.Tx.Height, spent.Contains(new OutPoint(x.Tx.Transaction, x.Output.N))))
 			.ToDictionary(c => c.Coin.Outpoint);
+		AllCoins = outputs;
 		Coins = outputs.Values.Where(c => !c.IsSpent).ToList();
 
 		Transactions = chainTransactions

@@ -4,6 +4,7 @@ using System.Reactive.Subjects;
 using GalvaRen.Blockchain;
 using GalvaRen.Logging;
 using GalvaRen.Models;
+using GalvaRen.Stubs.Chain;
 using GalvaRen.Wallets;
 using NBitcoin;
 
@@ -64,6 +65,22 @@ public static class Services
 		Network = Network.GetNetwork(Config.Network) ?? Network.Main;
 		UiConfig = ConfigFile.Load<UiConfig>(Path.Combine(DataDir, "UiConfig.json"));
 		WalletManager = new WalletManager(DataDir);
+		Blockchain = new LocalChain(DataDir, Network);
+		FeeRateProvider = new FeeRateProvider(DataDir, Config.FeeRateEstimationProvider);
+	}
+
+	/// <summary>
+	/// Starts the chain's blocks and the refresh of the exchange rate.
+	/// </summary>
+	public static void StartBackend()
+	{
+		((LocalChain)Blockchain).Start();
+		var rates = new ExchangeRateProvider(DataDir, Config.ExchangeRateProvider);
+		Observable.Interval(TimeSpan.FromSeconds(30)).StartWith(0)
+			.Where(_ => Config.ExchangeRateProvider != "None")
+			.Select(_ => rates.GetUsdPerBtc())
+			.ObserveOn(ReactiveUI.RxApp.MainThreadScheduler)
+			.Subscribe(UsdExchangeRate.OnNext);
 	}
 
 	public static string? GetArgument(string[] args, string name) =>

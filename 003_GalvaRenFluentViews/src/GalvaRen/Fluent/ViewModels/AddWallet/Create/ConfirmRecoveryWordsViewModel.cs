@@ -15,6 +15,8 @@ public class ConfirmRecoveryWordsViewModel : RoutableViewModel
 {
 	private const int ConfirmationCount = 3;
 
+	private RecoveryWordViewModel? _wrongPick;
+
 	public ConfirmRecoveryWordsViewModel(WalletCreationOptions options)
 	{
 		Title = "Confirm Recovery Words";
@@ -52,11 +54,18 @@ public class ConfirmRecoveryWordsViewModel : RoutableViewModel
 			return;
 		}
 
+		// A wrong pick stays marked until the next pick, as its word may be asked for later.
+		if (_wrongPick is not null)
+		{
+			_wrongPick.HasError = false;
+			_wrongPick.IsSelected = false;
+		}
+
 		slot.Text = word.Word;
 		slot.HasError = word.Word != slot.Expected;
 		word.HasError = slot.HasError;
-		word.IsEnabled = false;
-		word.IsSelected = !slot.HasError;
+		word.IsEnabled = slot.HasError;
+		_wrongPick = slot.HasError ? word : null;
 	}
 
 	private async Task CreateWalletAsync(WalletCreationOptions options)
