@@ -45,7 +45,7 @@ public class TransactionModel(WalletTransaction transaction, TransactionType typ
 	/// <summary>
 	/// Only a transaction the wallet sent, still unconfirmed, can be replaced by one paying the wallet back.
 	/// </summary>
-	public bool CanCancelTransaction => !WalletTransaction.IsConfirmed && WalletTransaction.IsOwnInputs && Type != TransactionType.Cancellation;
+	public bool CanCancelTransaction => !WalletTransaction.IsConfirmed && WalletTransaction.IsOwnInputs && Type is not (TransactionType.Cancellation or TransactionType.CPFP);
 
 	public bool CanSpeedUpTransaction => !WalletTransaction.IsConfirmed;
 }

@@ -19,8 +19,17 @@ public class WalletModel : IWalletModel
 	public WalletModel(Wallet wallet)
 	{
 		Wallet = wallet;
+		// Published only when something changed, so the rows of the history stay put between changes.
+		string? last = null;
 		wallet.Synchronized += (_, _) => RxApp.MainThreadScheduler.Schedule(() =>
 		{
+			var state = $"{wallet.File.TransactionKinds.Count};{string.Join(";", wallet.Transactions.Select(t => $"{t.Id}:{t.Confirmations}:{t.Labels.Count}"))}";
+			if (state == last)
+			{
+				return;
+			}
+
+			last = state;
 			_balances.OnNext(new Amount(wallet.Balance));
 			_transactions.OnNext(wallet.Transactions.Select(t => new TransactionModel(t, GetType(t))).ToList());
 		});
