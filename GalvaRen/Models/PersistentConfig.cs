@@ -66,6 +66,11 @@ public class PersistentConfig : ConfigFile
 	public bool TerminateTorOnExit { get => _terminateTorOnExit; set => Set(ref _terminateTorOnExit, value); }
 
 	/// <summary>
+	/// The hardware wallet found when adding one; null while none is plugged in.
+	/// </summary>
+	public HardwareWalletDeviceSetting? HardwareWalletDevice { get; set; }
+
+	/// <summary>
 	/// Whether a setting read only at start differs from its value in <paramref name="atStart"/>.
 	/// </summary>
 	public bool NeedsRestart(PersistentConfig atStart) =>

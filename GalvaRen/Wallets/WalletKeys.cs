@@ -18,17 +18,26 @@ public static class WalletKeys
 
 	public static WalletFile Create(string name, ExtKey masterKey, string password, Network network)
 	{
+		var wallet = CreateWatchOnly(name, masterKey.GetPublicKey().GetHDFingerPrint(), path => masterKey.Derive(path).Neuter(), network);
+		wallet.EncryptedMasterKey = Encrypt(masterKey.ToBytes(), password);
+		return wallet;
+	}
+
+	/// <summary>
+	/// A wallet without the master key, from the account keys of the key with the given fingerprint.
+	/// </summary>
+	public static WalletFile CreateWatchOnly(string name, HDFingerprint fingerprint, Func<KeyPath, ExtPubKey> getAccountKey, Network network)
+	{
 		var wallet = new WalletFile
 		{
 			Name = name,
 			Network = network.ToString(),
-			EncryptedMasterKey = Encrypt(masterKey.ToBytes(), password),
-			MasterFingerprint = masterKey.GetPublicKey().GetHDFingerPrint().ToString(),
+			MasterFingerprint = fingerprint.ToString(),
 		};
 		foreach (var scriptType in Enum.GetValues<ScriptType>())
 		{
 			var path = AccountKeyPath(scriptType, network);
-			wallet.AccountKeys.Add(new AccountKey(scriptType, path.ToString(), masterKey.Derive(path).Neuter().ToString(network)));
+			wallet.AccountKeys.Add(new AccountKey(scriptType, path.ToString(), getAccountKey(path).ToString(network)));
 		}
 
 		return wallet;
