@@ -1,4 +1,5 @@
 using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
 
 namespace GalvaRen.Fluent.Views.AddWallet.HardwareWallet;
 
@@ -9,5 +10,10 @@ public partial class DetectedHardwareWalletView : UserControl
 		// Loads the XAML, whose compiled bindings expect a DetectedHardwareWalletViewModel
 		// DataContext.
 		InitializeComponent();
+	}
+
+	private void InitializeComponent()
+	{
+		AvaloniaXamlLoader.Load(this);
 	}
 }

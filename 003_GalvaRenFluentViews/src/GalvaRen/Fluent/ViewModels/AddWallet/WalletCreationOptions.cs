@@ -1,3 +1,8 @@
+using GalvaRen.Fluent.ViewModels.AddWallet.Create;
+using GalvaRen.Fluent.ViewModels.Dialogs;
+using GalvaRen.Fluent.ViewModels.Dialogs.Base;
+using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Wallets;
 using NBitcoin;
 
 namespace GalvaRen.Fluent.ViewModels.AddWallet;
@@ -15,6 +20,13 @@ public class WalletCreationOptions
 
 	public IReadOnlyList<string[]> Shares { get; set; } = [];
 
+	public int MinGapLimit { get; set; } = WalletFile.DefaultMinGapLimit;
+
+	/// <summary>
+	/// The page that follows the wallet's name: the backup type for a new wallet.
+	/// </summary>
+	public Func<WalletCreationOptions, RoutableViewModel> AfterName { get; init; } = options => new WalletBackupTypeViewModel(options);
+
 	/// <summary>
 	/// The words the user confirms: the recovery words, or the first share.
 	/// </summary>
@@ -22,4 +34,28 @@ public class WalletCreationOptions
 
 	public ExtKey GetMasterKey(string password) =>
 		Mnemonic is not null ? Mnemonic.DeriveExtKey(password) : ExtKey.CreateFromSeed(MasterSecret!);
+
+	/// <summary>
+	/// Asks for the password, makes the wallet file and shows the success page, from the given page.
+	/// </summary>
+	public async Task CreateWalletAsync(RoutableViewModel page)
+	{
+		var password = await page.NavigateDialogAsync(new CreatePasswordDialogViewModel(), page.CurrentTarget);
+		if (password.Kind != DialogResultKind.Normal)
+		{
+			return;
+		}
+
+		page.IsBusy = true;
+		try
+		{
+			var wallet = await Task.Run(() => WalletKeys.Create(WalletName, GetMasterKey(password.Result!), password.Result!, Services.Network));
+			wallet.MinGapLimit = MinGapLimit;
+			page.Navigate().To(new AddedWalletPageViewModel(wallet));
+		}
+		finally
+		{
+			page.IsBusy = false;
+		}
+	}
 }

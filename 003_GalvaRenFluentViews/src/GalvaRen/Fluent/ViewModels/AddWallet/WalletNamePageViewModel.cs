@@ -1,5 +1,4 @@
 using System.Reactive.Linq;
-using GalvaRen.Fluent.ViewModels.AddWallet.Create;
 using GalvaRen.Fluent.ViewModels.Navigation;
 using ReactiveUI;
 
@@ -24,7 +23,7 @@ public class WalletNamePageViewModel : RoutableViewModel
 			if (error is null)
 			{
 				options.WalletName = WalletName.Trim();
-				Navigate().To(new WalletBackupTypeViewModel(options));
+				Navigate().To(options.AfterName(options));
 			}
 		});
 	}

@@ -1,9 +1,6 @@
 using System.Reactive.Linq;
 using System.Security.Cryptography;
-using GalvaRen.Fluent.ViewModels.Dialogs;
-using GalvaRen.Fluent.ViewModels.Dialogs.Base;
 using GalvaRen.Fluent.ViewModels.Navigation;
-using GalvaRen.Wallets;
 using ReactiveUI;
 
 namespace GalvaRen.Fluent.ViewModels.AddWallet.Create;
@@ -39,7 +36,7 @@ public class ConfirmRecoveryWordsViewModel : RoutableViewModel
 		var allConfirmed = Observable.Merge(SelectedWords.Select(w => w.WhenAnyValue(x => x.Text, x => x.HasError)))
 			.Select(_ => SelectedWords.All(w => w.IsConfirmed))
 			.StartWith(false);
-		NextCommand = ReactiveCommand.CreateFromTask(() => CreateWalletAsync(options), allConfirmed);
+		NextCommand = ReactiveCommand.CreateFromTask(() => options.CreateWalletAsync(this), allConfirmed);
 	}
 
 	public IReadOnlyList<RecoveryWordViewModel> WordList { get; }
@@ -66,25 +63,5 @@ public class ConfirmRecoveryWordsViewModel : RoutableViewModel
 		word.HasError = slot.HasError;
 		word.IsEnabled = slot.HasError;
 		_wrongPick = slot.HasError ? word : null;
-	}
-
-	private async Task CreateWalletAsync(WalletCreationOptions options)
-	{
-		var password = await NavigateDialogAsync(new CreatePasswordDialogViewModel(), CurrentTarget);
-		if (password.Kind != DialogResultKind.Normal)
-		{
-			return;
-		}
-
-		IsBusy = true;
-		try
-		{
-			var wallet = await Task.Run(() => WalletKeys.Create(options.WalletName, options.GetMasterKey(password.Result!), password.Result!, Services.Network));
-			Navigate().To(new AddedWalletPageViewModel(wallet));
-		}
-		finally
-		{
-			IsBusy = false;
-		}
 	}
 }
