@@ -8,6 +8,7 @@ using GalvaRen.Fluent.ViewModels.AddWallet.HardwareWallet;
 using GalvaRen.Fluent.ViewModels.CoinJoinProfiles;
 using GalvaRen.Fluent.ViewModels.Dialogs;
 using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Fluent.ViewModels.Wallets;
 using GalvaRen.Models;
 using GalvaRen.Wallets;
 using NBitcoin;
@@ -180,6 +181,7 @@ public class RecoverWalletTests
 			Assert.Equal(name, namePage.WalletName);
 			var wallet = await FinishAsync(namePage, main, name, password: null);
 
+			Assert.IsType<HardwareWalletViewModel>(main.NavBar.Wallets.Single(w => w.Name == name));
 			var masterKey = mnemonic.DeriveExtKey();
 			Assert.Equal(WalletType.Hardware, wallet.Type);
 			Assert.Null(wallet.EncryptedMasterKey);

@@ -18,8 +18,8 @@ public class NavBarViewModel : ViewModelBase
 
 	public NavBarViewModel()
 	{
-		Wallets = new ObservableCollection<WalletViewModel>(Services.WalletManager.GetWalletNames().Select(name => new WalletViewModel(name, Services.WalletManager.Load(name).Type)));
-		Services.WalletManager.WalletAdded += (_, wallet) => Wallets.Add(new WalletViewModel(wallet.Name, wallet.Type));
+		Wallets = new ObservableCollection<WalletViewModel>(Services.WalletManager.GetWalletNames().Select(name => WalletViewModel.Create(name, Services.WalletManager.Load(name).Type)));
+		Services.WalletManager.WalletAdded += (_, wallet) => Wallets.Add(WalletViewModel.Create(wallet.Name, wallet.Type));
 
 		// A wallet opens with its login page until its password has been given.
 		this.WhenAnyValue(x => x.SelectedWallet).WhereNotNull().Subscribe(wallet =>

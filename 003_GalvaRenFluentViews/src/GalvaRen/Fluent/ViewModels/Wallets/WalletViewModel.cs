@@ -60,6 +60,9 @@ public class WalletViewModel : RoutableViewModel
 
 	public IObservable<bool> IsMusicBoxVisible { get; } = Observable.Return(false);
 
+	public static WalletViewModel Create(string name, WalletType walletType) =>
+		walletType == WalletType.Hardware ? new HardwareWalletViewModel(name) : new WalletViewModel(name, walletType);
+
 	/// <summary>
 	/// Shows the logged-in wallet and keeps it in step with the chain.
 	/// </summary>

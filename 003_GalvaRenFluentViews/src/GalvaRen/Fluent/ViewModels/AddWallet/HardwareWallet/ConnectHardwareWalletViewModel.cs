@@ -33,7 +33,7 @@ public class ConnectHardwareWalletViewModel : RoutableViewModel
 		try
 		{
 			// The setting is read again on every search, as plugging a device in would show.
-			var setting = ConfigFile.Load<PersistentConfig>(Services.Config.FilePath).HardwareWalletDevice;
+			var setting = Services.Config.HardwareWalletDevice = ConfigFile.Load<PersistentConfig>(Services.Config.FilePath).HardwareWalletDevice;
 			var devices = await Task.Run(() => HardwareWalletDevice.Enumerate(setting));
 			if (devices.Count == 0)
 			{
