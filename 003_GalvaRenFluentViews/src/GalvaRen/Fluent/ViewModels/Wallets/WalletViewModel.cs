@@ -70,6 +70,7 @@ public class WalletViewModel : RoutableViewModel
 		History = new HistoryViewModel(model);
 		WalletModel = model;
 		Observable.Interval(TimeSpan.FromSeconds(3)).StartWith(0).ObserveOn(TaskPoolScheduler.Default).Subscribe(_ => model.Synchronize());
+		Actions.Add(new WalletActionViewModel("Buy", ReactiveCommand.Create(() => NavigateTo(new Buy.BuyViewModel(wallet), NavigationTarget.DialogScreen))));
 	}
 }
 

@@ -1,0 +1,6 @@
+namespace GalvaRen.Fluent.Behaviors;
+
+/// <summary>
+/// Focuses the control once it is shown.
+/// </summary>
+public class FocusOnAttachedBehavior : Avalonia.Xaml.Interactions.Custom.FocusOnAttachedBehavior;
