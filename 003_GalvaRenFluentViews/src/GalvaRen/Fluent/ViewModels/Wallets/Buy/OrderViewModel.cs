@@ -130,8 +130,8 @@ public class OrderViewModel : ViewModelBase
 				case StartConversationStep:
 					var (id, greeting) = await Task.Run(service.StartOrder);
 					Record.ServiceId = id;
-					this.RaisePropertyChanged(nameof(Title));
 					_buy.OnOrderStarted(this);
+					this.RaisePropertyChanged(nameof(Title));
 					Reply(greeting, fromUser: null);
 					break;
 				case OrderFinishedMessage:

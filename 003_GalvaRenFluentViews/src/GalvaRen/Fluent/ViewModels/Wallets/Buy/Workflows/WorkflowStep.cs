@@ -59,7 +59,6 @@ public abstract class WorkflowStep : ViewModelBase
 	private async Task SendAsync()
 	{
 		ErrorMessage = Validate();
-		SetError("Value", ErrorMessage);
 		try
 		{
 			if (ErrorMessage is null && OnSend is { } onSend)
