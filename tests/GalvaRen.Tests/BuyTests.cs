@@ -72,6 +72,7 @@ public class BuyTests
 		chain.Mine();
 		await order.CheckPaymentAsync();
 		Assert.True(order.Workflow.IsCompleted);
+		buy.CancelCommand.Execute(null);
 
 		var reloaded = new BuyViewModel(wallet).Orders.Single(o => o.Title == order.Title);
 		Assert.Equal(order.Messages, reloaded.Messages);
