@@ -23,4 +23,9 @@ public partial class PrivacyControlView : UserControl
 		// Loads the paired XAML; the tag lists, styles and bindings exist only after this returns.
 		InitializeComponent();
 	}
+
+	private void InitializeComponent()
+	{
+		Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+	}
 }

@@ -10,4 +10,9 @@ public partial class AmountCellView : UserControl
 		// Loads the paired markup, whose bindings read from the DataContext.
 		InitializeComponent();
 	}
+
+	private void InitializeComponent()
+	{
+		AvaloniaXamlLoader.Load(this);
+	}
 }

@@ -9,4 +9,9 @@ public partial class IndicatorsCellView : UserControl
 		// Loads the XAML; its compiled bindings expect a CoinControlItemViewModelBase DataContext.
 		InitializeComponent();
 	}
+
+	private void InitializeComponent()
+	{
+		Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+	}
 }

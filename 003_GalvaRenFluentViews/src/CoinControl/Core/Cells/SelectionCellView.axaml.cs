@@ -15,6 +15,6 @@ public class SelectionCellView : UserControl
 	/// </summary>
 	private void InitializeComponent()
 	{
-		global::Avalonia.Markup.Xaml.XamlLoader.Load(this);
+		global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
 	}
 }

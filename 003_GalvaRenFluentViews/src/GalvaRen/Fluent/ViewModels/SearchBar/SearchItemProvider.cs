@@ -5,6 +5,7 @@ using GalvaRen.Fluent.ViewModels.Scheme;
 using GalvaRen.Fluent.ViewModels.SearchBar.SearchItems;
 using GalvaRen.Fluent.ViewModels.SearchBar.Settings;
 using GalvaRen.Fluent.ViewModels.Settings;
+using GalvaRen.Fluent.ViewModels.TransactionBroadcasting;
 using GalvaRen.Models;
 
 namespace GalvaRen.Fluent.ViewModels.SearchBar;
@@ -17,6 +18,7 @@ public static class SearchItemProvider
 	public static IEnumerable<ISearchItem> GetItems()
 	{
 		yield return new ActionableItem("Scheme Console", "Run Scheme scripts", () => RoutableViewModel.NavigateTo(new SchemeConsoleViewModel(), NavigationTarget.HomeScreen, NavigationMode.Clear), "Advanced", ["scheme", "console", "script", "repl", "lisp"]) { Icon = "entities_regular" };
+		yield return new ActionableItem("Broadcast Transaction", "Broadcast a signed transaction from a file or the clipboard", () => RoutableViewModel.NavigateTo(new LoadTransactionViewModel(), NavigationTarget.DialogScreen), "Advanced", ["broadcast", "transaction", "load", "import", "hex", "psbt", "send"]) { Icon = "clipboard_text_regular" };
 
 		ISearchItem[] settings =
 		[

@@ -69,6 +69,7 @@ public class WalletViewModel : RoutableViewModel
 		Tiles = [model, new BtcPriceTileViewModel(), new PrivacyControlTileViewModel(model)];
 		History = new HistoryViewModel(model);
 		WalletModel = model;
+		Actions.Add(new WalletActionViewModel("Send", ReactiveCommand.Create(() => NavigateTo(new Send.SendViewModel(model), NavigationTarget.DialogScreen))));
 		Observable.Interval(TimeSpan.FromSeconds(3)).StartWith(0).ObserveOn(TaskPoolScheduler.Default).Subscribe(_ => model.Synchronize());
 	}
 }
