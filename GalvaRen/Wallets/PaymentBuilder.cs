@@ -5,9 +5,12 @@ namespace GalvaRen.Wallets;
 /// <summary>
 /// A payment built from the wallet's coins: the transaction, the coins it spends and its change back to the wallet.
 /// </summary>
-public record BuiltPayment(Transaction Transaction, IReadOnlyList<WalletCoin> SpentCoins, Money Fee, Money Change)
+/// <summary>
+/// VirtualSize is the signed transaction's, estimated while it isn't signed yet.
+/// </summary>
+public record BuiltPayment(Transaction Transaction, IReadOnlyList<WalletCoin> SpentCoins, Money Fee, Money Change, int VirtualSize)
 {
-	public FeeRate FeeRate => new(Fee, Transaction.GetVirtualSize());
+	public FeeRate FeeRate => new(Fee, VirtualSize);
 }
 
 public static class PaymentBuilder
@@ -65,7 +68,8 @@ public static class PaymentBuilder
 		var byOutpoint = coins.ToDictionary(c => c.Coin.Outpoint);
 		var spent = tx.Inputs.Select(i => byOutpoint[i.PrevOut]).ToList();
 		var change = tx.Outputs.Where(o => o.ScriptPubKey == changeScript).Select(o => o.Value).Sum();
-		return new BuiltPayment(tx, spent, spent.Select(c => c.Amount).Sum() - tx.TotalOut, change);
+		var size = sign && !wallet.IsWatchOnly ? tx.GetVirtualSize() : builder.EstimateSize(tx, true);
+		return new BuiltPayment(tx, spent, spent.Select(c => c.Amount).Sum() - tx.TotalOut, change, size);
 	}
 
 	/// <summary>

@@ -252,7 +252,7 @@ public class LineChart : Control
 
 		if (XAxisTitle is { } xTitle)
 		{
-			DrawText(context, xTitle, XAxisTitleForeground, XAxisTitleOpacity, XAxisTitleFontFamily, XAxisTitleFontStyle, XAxisTitleFontWeight, XAxisTitleFontSize, new Point(area.Left, area.Top), false);
+			DrawText(context, xTitle, XAxisTitleForeground, XAxisTitleOpacity, XAxisTitleFontFamily, XAxisTitleFontStyle, XAxisTitleFontWeight, XAxisTitleFontSize, new Point(area.Left + 8, area.Top), false);
 		}
 
 		if (YAxisTitle is { } yTitle)

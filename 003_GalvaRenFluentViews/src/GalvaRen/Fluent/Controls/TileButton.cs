@@ -29,8 +29,6 @@ public class TileButton : Button
 		};
 	}
 
-	protected override Type StyleKeyOverride => typeof(Button);
-
 	public string? Text { get => GetValue(TextProperty); set => SetValue(TextProperty, value); }
 
 	public Geometry? Icon { get => GetValue(IconProperty); set => SetValue(IconProperty, value); }

@@ -163,7 +163,7 @@ public class FeeDisplayPickBaseViewModel : ViewModelBase
 	{
 		var time = TimeSpan.FromMinutes(Math.Max(1, Math.Round(blocks)) * 10);
 		return time.TotalHours < 1 ? $"~{time.TotalMinutes:0} minutes"
-			: time.TotalDays < 1 ? $"~{time.TotalHours:0.#} hours"
-			: $"~{time.TotalDays:0.#} days";
+			: time.TotalDays < 1 ? $"~{time.TotalHours:0.#} hour{(time.TotalHours == 1 ? "" : "s")}"
+			: $"~{time.TotalDays:0.#} day{(time.TotalDays == 1 ? "" : "s")}";
 	}
 }
