@@ -1,4 +1,3 @@
-using System.Globalization;
 using Avalonia.Data.Converters;
 using NBitcoin;
 
@@ -7,15 +6,13 @@ namespace GalvaRen.Fluent.Converters;
 public static class FeeRateConverters
 {
 	/// <summary>
-	/// A fee rate (NBitcoin FeeRate or decimal sat/vB) as "N sat/vByte".
+	/// A fee rate (sat/vB as a number, or an NBitcoin FeeRate) as text.
 	/// </summary>
 	public static readonly IValueConverter FeeRateConverter = new FuncValueConverter<object?, string>(value => value switch
 	{
-		FeeRate rate => Format(rate.SatoshiPerByte),
-		decimal satPerVByte => Format(satPerVByte),
-		double satPerVByte => Format((decimal)satPerVByte),
-		_ => "",
+		FeeRate rate => $"{rate.SatoshiPerByte:0.##} sat/vByte",
+		decimal satPerByte => $"{satPerByte:0.##} sat/vByte",
+		double satPerByte => $"{satPerByte:0.##} sat/vByte",
+		_ => ""
 	});
-
-	private static string Format(decimal satPerVByte) => $"{satPerVByte.ToString("0.##", CultureInfo.InvariantCulture)} sat/vByte";
 }
