@@ -18,6 +18,7 @@ public class ShowSliderThumbToolTipBehavior : Behavior<Control>
 	{
 		base.OnAttached();
 		AssociatedObject!.PointerMoved += OnPointerMoved;
+		AssociatedObject.PointerPressed += OnPointerMoved;
 		AssociatedObject.PointerExited += OnPointerExited;
 	}
 
@@ -25,6 +26,7 @@ public class ShowSliderThumbToolTipBehavior : Behavior<Control>
 	{
 		base.OnDetaching();
 		AssociatedObject!.PointerMoved -= OnPointerMoved;
+		AssociatedObject.PointerPressed -= OnPointerMoved;
 		AssociatedObject.PointerExited -= OnPointerExited;
 	}
 

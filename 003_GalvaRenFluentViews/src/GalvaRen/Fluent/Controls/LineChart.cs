@@ -192,6 +192,7 @@ public class LineChart : Control
 	public override void Render(DrawingContext context)
 	{
 		var area = Area;
+		context.FillRectangle(Brushes.Transparent, new Rect(Bounds.Size));
 		if (BorderBrush is { } border && BorderThickness > 0)
 		{
 			context.DrawRectangle(null, new Pen(border, BorderThickness), new Rect(Bounds.Size), BorderRadiusX, BorderRadiusY);
