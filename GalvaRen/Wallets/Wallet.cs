@@ -59,18 +59,35 @@ public class Wallet
 		(_masterKey ?? throw new InvalidOperationException("The wallet has no private key to sign with.")).Derive(GetKeyPath(key)).PrivateKey;
 
 	/// <summary>
-	/// The first unused, unhidden key of the kind, derived if there is none yet.
+	/// The first unused, unhidden key of the kind not yet given out with labels, derived if there is none yet.
 	/// </summary>
 	public AddressKey GetNextKey(ScriptType scriptType, bool isInternal)
 	{
 		lock (_lock)
 		{
-			return File.Keys.Where(k => k.ScriptType == scriptType && k.IsInternal == isInternal && !k.IsUsed && !k.IsHidden).MinBy(k => k.Index)
+			return File.Keys.Where(k => k.ScriptType == scriptType && k.IsInternal == isInternal && !k.IsUsed && !k.IsHidden && k.Labels.Count == 0).MinBy(k => k.Index)
 				?? DeriveKey(scriptType, isInternal);
 		}
 	}
 
-	public void Save() => File.Save();
+	public void Save()
+	{
+		lock (_lock)
+		{
+			File.Save();
+		}
+	}
+
+	/// <summary>
+	/// The keys derived so far, taken while no synchronisation adds any.
+	/// </summary>
+	public IReadOnlyList<AddressKey> GetKeys()
+	{
+		lock (_lock)
+		{
+			return File.Keys.ToList();
+		}
+	}
 
 	/// <summary>
 	/// Every output that ever paid the wallet, spent or not.

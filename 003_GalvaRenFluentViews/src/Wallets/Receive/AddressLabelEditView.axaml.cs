@@ -10,4 +10,9 @@ public partial class AddressLabelEditView : UserControl
 		// Loads the XAML tree; named controls such as LabelTagBox exist only afterwards.
 		InitializeComponent();
 	}
+
+	private void InitializeComponent()
+	{
+		AvaloniaXamlLoader.Load(this);
+	}
 }

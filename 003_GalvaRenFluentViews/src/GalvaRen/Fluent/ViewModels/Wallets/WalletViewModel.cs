@@ -73,6 +73,7 @@ public class WalletViewModel : RoutableViewModel
 		History = new HistoryViewModel(model);
 		WalletModel = model;
 		Observable.Interval(TimeSpan.FromSeconds(3)).StartWith(0).ObserveOn(TaskPoolScheduler.Default).Subscribe(_ => model.Synchronize());
+		Actions.Add(new WalletActionViewModel("Receive", ReactiveCommand.Create(() => NavigateTo(new Receive.ReceiveViewModel(wallet), NavigationTarget.DialogScreen))));
 	}
 }
 

@@ -1,0 +1,93 @@
+using System.Reactive.Linq;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using GalvaRen.Fluent;
+using GalvaRen.Fluent.ViewModels;
+using GalvaRen.Fluent.ViewModels.Dialogs;
+using GalvaRen.Fluent.ViewModels.Login;
+using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Fluent.ViewModels.Wallets;
+using GalvaRen.Fluent.ViewModels.Wallets.Receive;
+using GalvaRen.Stubs.Chain;
+using GalvaRen.Wallets;
+using NBitcoin;
+
+namespace GalvaRen.Tests;
+
+public class ReceiveTests
+{
+	private static async Task WaitAsync(Func<bool> condition)
+	{
+		for (var i = 0; i < 200 && !condition(); i++)
+		{
+			await Task.Delay(20);
+			Dispatcher.UIThread.RunJobs();
+		}
+	}
+
+	[AvaloniaFact]
+	public async Task NewAddressesGetTheLabelsAndTheListEditsAndHidesThem()
+	{
+		var name = $"Receive {Guid.NewGuid():N}";
+		Services.WalletManager.Add(WalletKeys.Create(name, new Mnemonic(Wordlist.English, WordCount.Twelve).DeriveExtKey("pw"), "pw", Services.Network));
+		var main = new MainViewModel();
+		main.NavBar.SelectedWallet = main.NavBar.Wallets.Single(w => w.Name == name);
+		var login = Assert.IsType<LoginViewModel>(main.MainScreen.CurrentPage);
+		login.Password = "pw";
+		login.NextCommand!.Execute(null);
+		await WaitAsync(() => main.MainScreen.CurrentPage is WalletViewModel);
+		var page = Assert.IsType<WalletViewModel>(main.MainScreen.CurrentPage);
+		var wallet = page.WalletModel!.Wallet;
+		var dialogs = NavigationState.Instance.DialogScreen;
+
+		page.Actions.Single(a => a.Title == "Receive").Command.Execute(null);
+		var receive = Assert.IsType<ReceiveViewModel>(dialogs.CurrentPage);
+		Assert.False(receive.NextCommand!.CanExecute(null));
+		receive.SuggestionLabels.Labels.Add("alice");
+		receive.SuggestionLabels.Labels.Add("rent");
+		receive.NextCommand.Execute(null);
+		var first = Assert.IsType<ReceiveAddressViewModel>(dialogs.CurrentPage);
+		var firstKey = wallet.File.Keys.Single(k => k.Labels.Count > 0);
+		Assert.Equal((false, 0), (firstKey.IsInternal, firstKey.Index));
+		Assert.Equal(["alice", "rent"], firstKey.Labels);
+		Assert.Equal(wallet.GetAddress(firstKey).ToString(), first.Address);
+		Assert.True((await first.QrCode.FirstAsync()).Length > 0);
+
+		first.BackCommand.Execute(null);
+		Assert.Contains("alice", receive.SuggestionLabels.Suggestions.Concat(new ReceiveViewModel(wallet).SuggestionLabels.Suggestions));
+		receive.SuggestionLabels.Labels.Add("bob");
+		receive.NextCommand.Execute(null);
+		var second = Assert.IsType<ReceiveAddressViewModel>(dialogs.CurrentPage);
+		Assert.NotEqual(first.Address, second.Address);
+
+		second.BackCommand.Execute(null);
+		receive.ShowExistingAddressesCommand.Execute(null);
+		var list = Assert.IsType<ReceiveAddressesViewModel>(dialogs.CurrentPage);
+		Assert.Equal([second.Address, first.Address], list.Addresses.Select(a => a.Address));
+
+		var row = list.Addresses.Single(a => a.Address == first.Address);
+		row.EditLabelsCommand.Execute(null);
+		var edit = Assert.IsType<AddressLabelEditViewModel>(dialogs.CurrentPage);
+		edit.SuggestionLabels.Labels.Remove("rent");
+		edit.SuggestionLabels.Labels.Add("flat");
+		edit.NextCommand!.Execute(null);
+		await WaitAsync(() => list.Addresses.Single(a => a.Address == first.Address).Labels.Contains("flat"));
+		Assert.Same(row, list.Addresses.Single(a => a.Address == first.Address));
+		Assert.Equal(["alice", "flat"], Services.WalletManager.Load(name).Keys.Single(k => k.Index == 0 && !k.IsInternal && k.ScriptType == firstKey.ScriptType).Labels);
+
+		row.HideCommand.Execute(null);
+		Assert.IsType<ConfirmHideAddressViewModel>(NavigationState.Instance.CompactDialogScreen.CurrentPage).CancelCommand.Execute(null);
+		await WaitAsync(() => NavigationState.Instance.CompactDialogScreen.CurrentPage is null);
+		Assert.Equal(2, list.Addresses.Count);
+		row.HideCommand.Execute(null);
+		Assert.IsType<ConfirmHideAddressViewModel>(NavigationState.Instance.CompactDialogScreen.CurrentPage).NextCommand!.Execute(null);
+		await WaitAsync(() => list.Addresses.Count == 1);
+		Assert.Equal(second.Address, Assert.Single(list.Addresses).Address);
+		Assert.True(Services.WalletManager.Load(name).Keys.Single(k => k.Index == 0 && !k.IsInternal && k.ScriptType == firstKey.ScriptType).IsHidden);
+
+		((LocalChain)Services.Blockchain).Pay(BitcoinAddress.Create(second.Address, wallet.Network), Money.Coins(0.01m));
+		page.WalletModel.Synchronize();
+		await WaitAsync(() => list.Addresses.Count == 0);
+		Assert.Empty(list.Addresses);
+	}
+}
