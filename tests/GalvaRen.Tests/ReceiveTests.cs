@@ -8,6 +8,9 @@ using GalvaRen.Fluent.ViewModels.Login;
 using GalvaRen.Fluent.ViewModels.Navigation;
 using GalvaRen.Fluent.ViewModels.Wallets;
 using GalvaRen.Fluent.ViewModels.Wallets.Receive;
+using GalvaRen.Logging;
+using GalvaRen.Models;
+using GalvaRen.Stubs.HardwareWallet;
 using GalvaRen.Stubs.Chain;
 using GalvaRen.Wallets;
 using NBitcoin;
@@ -24,6 +27,8 @@ public class ReceiveTests
 			Dispatcher.UIThread.RunJobs();
 		}
 	}
+
+	private static string Log() => File.Exists(Logger.FilePath) ? File.ReadAllText(Logger.FilePath) : "";
 
 	[AvaloniaFact]
 	public async Task NewAddressesGetTheLabelsAndTheListEditsAndHidesThem()
@@ -89,5 +94,40 @@ public class ReceiveTests
 		page.WalletModel.Synchronize();
 		await WaitAsync(() => list.Addresses.Count == 0);
 		Assert.Empty(list.Addresses);
+	}
+
+	[AvaloniaFact]
+	public async Task HardwareWalletShowsTheAddressOnlyWhileItsDeviceIsPluggedIn()
+	{
+		var setting = new HardwareWalletDeviceSetting("Stand-in", new Mnemonic(Wordlist.English, WordCount.Twelve).ToString());
+		var device = HardwareWalletDevice.Enumerate(setting).Single();
+		var file = WalletKeys.CreateWatchOnly($"Device {Guid.NewGuid():N}", device.Fingerprint, device.GetXpub, Services.Network);
+		file.Type = WalletType.Hardware;
+		var wallet = new Wallet(file, Services.WalletManager, Services.Blockchain);
+		wallet.Login("");
+		_ = new MainViewModel();
+		var page = new ReceiveAddressViewModel(wallet, wallet.GetNextKey(GalvaRen.Wallets.ScriptType.SegWit, isInternal: false));
+		Assert.True(page.IsHardwareWallet);
+		var errors = NavigationState.Instance.CompactDialogScreen;
+		try
+		{
+			Services.Config.HardwareWalletDevice = setting;
+			Services.Config.Save();
+			page.ShowOnHwWalletCommand.Execute(null);
+			await WaitAsync(() => Log().Contains(page.Address));
+			Assert.Contains(page.Address, Log());
+			Assert.Null(errors.CurrentPage);
+
+			Services.Config.HardwareWalletDevice = null;
+			Services.Config.Save();
+			page.ShowOnHwWalletCommand.Execute(null);
+			await WaitAsync(() => errors.CurrentPage is not null);
+			Assert.IsType<ShowErrorDialogViewModel>(errors.CurrentPage);
+		}
+		finally
+		{
+			Services.Config.HardwareWalletDevice = null;
+			Services.Config.Save();
+		}
 	}
 }

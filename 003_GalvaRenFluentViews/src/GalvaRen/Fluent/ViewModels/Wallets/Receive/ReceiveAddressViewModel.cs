@@ -1,8 +1,12 @@
 using System.Reactive.Linq;
 using System.Windows.Input;
+using GalvaRen.Fluent.Extensions;
 using GalvaRen.Fluent.Helpers;
 using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Models;
+using GalvaRen.Stubs.HardwareWallet;
 using GalvaRen.Wallets;
+using NBitcoin;
 using QRCoder;
 using ReactiveUI;
 
@@ -24,6 +28,8 @@ public class ReceiveAddressViewModel : RoutableViewModel
 		IsAutoCopyEnabled = Services.Config.AutoCopy;
 		QrCode = Observable.Start(() => CreateMatrix(Address), RxApp.TaskpoolScheduler).ObserveOn(RxApp.MainThreadScheduler);
 		CopyAddressCommand = ReactiveCommand.CreateFromTask(CopyAsync);
+		IsHardwareWallet = wallet.File.Type == WalletType.Hardware;
+		ShowOnHwWalletCommand = ReactiveCommand.CreateFromTask(() => ShowOnHwWalletAsync(wallet, key));
 		NextCommand = ReactiveCommand.Create(() => Navigate().Clear());
 	}
 
@@ -44,7 +50,7 @@ public class ReceiveAddressViewModel : RoutableViewModel
 
 	public bool IsHardwareWallet { get; }
 
-	public ICommand? ShowOnHwWalletCommand { get; }
+	public ICommand ShowOnHwWalletCommand { get; }
 
 	public ICommand CopyAddressCommand { get; }
 
@@ -74,6 +80,34 @@ public class ReceiveAddressViewModel : RoutableViewModel
 		}
 
 		return matrix;
+	}
+
+	/// <summary>
+	/// Has the wallet's device show the address, so the user can check it there; tells when it can't or shows another.
+	/// </summary>
+	private async Task ShowOnHwWalletAsync(Wallet wallet, AddressKey key)
+	{
+		string? error;
+		try
+		{
+			// The setting is read again each time, as plugging the device in would show.
+			var setting = ConfigFile.Load<PersistentConfig>(Services.Config.FilePath).HardwareWalletDevice;
+			var device = HardwareWalletDevice.Enumerate(setting).FirstOrDefault(d => d.Fingerprint.ToString() == wallet.File.MasterFingerprint);
+			var type = key.ScriptType == GalvaRen.Wallets.ScriptType.SegWit ? ScriptPubKeyType.Segwit : ScriptPubKeyType.TaprootBIP86;
+			var shown = device is null ? null : await Task.Run(() => device.DisplayAddress(wallet.GetKeyPath(key), type, wallet.Network).ToString());
+			error = shown is null ? "The hardware wallet of this wallet is not connected. Plug it in, unlock it and try again."
+				: shown != Address ? $"The hardware wallet shows {shown}, not this address. Don't use this address."
+				: null;
+		}
+		catch (FormatException ex)
+		{
+			error = ex.Message;
+		}
+
+		if (error is not null)
+		{
+			await this.ShowErrorAsync("Show on the hardware wallet", error);
+		}
 	}
 
 	private async Task CopyAsync()
