@@ -17,6 +17,10 @@ using NBitcoin;
 
 namespace GalvaRen.Tests;
 
+/// <summary>
+/// Tests that plug the stand-in device in and out run one after another.
+/// </summary>
+[Collection("Hardware wallet device")]
 public class ReceiveTests
 {
 	private static async Task WaitAsync(Func<bool> condition)

@@ -15,6 +15,7 @@ using NBitcoin;
 
 namespace GalvaRen.Tests;
 
+[Collection("Hardware wallet device")]
 public class RecoverWalletTests
 {
 	private static async Task UntilAsync(Func<bool> condition)
