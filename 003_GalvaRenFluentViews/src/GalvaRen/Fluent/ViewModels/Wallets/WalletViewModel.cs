@@ -73,8 +73,9 @@ public class WalletViewModel : RoutableViewModel
 		History = new HistoryViewModel(model);
 		WalletModel = model;
 		Actions.Add(new WalletActionViewModel("Send", ReactiveCommand.Create(() => NavigateTo(new Send.SendViewModel(model), NavigationTarget.DialogScreen))));
-		Observable.Interval(TimeSpan.FromSeconds(3)).StartWith(0).ObserveOn(TaskPoolScheduler.Default).Subscribe(_ => model.Synchronize());
+		Actions.Add(new WalletActionViewModel("Receive", ReactiveCommand.Create(() => NavigateTo(new Receive.ReceiveViewModel(wallet), NavigationTarget.DialogScreen))));
 		Actions.Add(new WalletActionViewModel("Buy", ReactiveCommand.Create(() => NavigateTo(new Buy.BuyViewModel(wallet), NavigationTarget.DialogScreen))));
+		Observable.Interval(TimeSpan.FromSeconds(3)).StartWith(0).ObserveOn(TaskPoolScheduler.Default).Subscribe(_ => model.Synchronize());
 	}
 }
 
