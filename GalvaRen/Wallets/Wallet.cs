@@ -70,7 +70,13 @@ public class Wallet
 		}
 	}
 
-	public void Save() => File.Save();
+	public void Save()
+	{
+		lock (_lock)
+		{
+			File.Save();
+		}
+	}
 
 	/// <summary>
 	/// Every output that ever paid the wallet, spent or not.
@@ -125,6 +131,40 @@ public class Wallet
 
 		Synchronized?.Invoke(this, EventArgs.Empty);
 	}
+
+	/// <summary>
+	/// Renames the wallet and its file, between two synchronizations so that no save goes to the old file.
+	/// </summary>
+	public void Rename(string newName)
+	{
+		lock (_lock)
+		{
+			_manager.Rename(File, newName);
+		}
+	}
+
+	/// <summary>
+	/// Forgets which keys were used and what was read, and reads the wallet's transactions from the chain again.
+	/// </summary>
+	public void Resync()
+	{
+		lock (_lock)
+		{
+			File.Keys.ForEach(k => k.IsUsed = false);
+			AllCoins = new Dictionary<OutPoint, WalletCoin>();
+			Coins = [];
+			Transactions = [];
+			SynchronizeLocked();
+		}
+
+		Synchronized?.Invoke(this, EventArgs.Empty);
+	}
+
+	/// <summary>
+	/// Whether the recovery words, with the password as passphrase, give this wallet's master key.
+	/// </summary>
+	public bool IsRecoveredBy(Mnemonic mnemonic, string password) =>
+		mnemonic.DeriveExtKey(password).GetPublicKey().GetHDFingerPrint().ToString() == File.MasterFingerprint;
 
 	private void SynchronizeLocked()
 	{

@@ -45,6 +45,15 @@ public class WalletFile : ConfigFile
 	public int MinGapLimit { get; set; } = DefaultMinGapLimit;
 
 	public CoinJoinSettings CoinJoin { get; set; } = new();
+
+	/// <summary>
+	/// Whether a hardware wallet's transactions are handed out as PSBT files instead of signed on the device.
+	/// </summary>
+	public bool PreferPsbtWorkflow { get; set; }
+
+	public SendWorkflow DefaultSendWorkflow { get; set; }
+
+	public PreferredScriptPubKeyType ChangeScriptPubKeyType { get; set; }
 }
 
 /// <summary>

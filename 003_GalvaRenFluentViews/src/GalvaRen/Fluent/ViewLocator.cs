@@ -17,6 +17,7 @@ public class ViewLocator : IDataTemplate
 	{
 		["GalvaRen.Fluent.ViewModels.AddWallet.Create.NewWalletMultiShareOptionsViewModel"] = "GalvaRen.Fluent.Views.AddWallet.Create.MultiShareOptionsView",
 		["GalvaRen.Fluent.Models.Wallets.WalletModel"] = "GalvaRen.Fluent.Views.Wallets.Home.Tiles.WalletBalanceTileView",
+		["GalvaRen.Fluent.ViewModels.Wallets.Advanced.WalletInfo.WalletInfoViewModel"] = "GalvaRen.Fluent.Views.Wallets.Advanced.WalletInfoView",
 	};
 
 	public Control? Build(object? data)

@@ -23,4 +23,11 @@ public class PrivacyContentControl : ContentControl
 	public bool UseOpacity { get => GetValue(UseOpacityProperty); set => SetValue(UseOpacityProperty, value); }
 
 	public int MaxPrivacyChars { get => GetValue(MaxPrivacyCharsProperty); set => SetValue(MaxPrivacyCharsProperty, value); }
+
+	public static readonly StyledProperty<bool> ForceShowProperty = AvaloniaProperty.Register<PrivacyContentControl, bool>(nameof(ForceShow));
+
+	/// <summary>
+	/// Shows the content even where a privacy mode would hide it.
+	/// </summary>
+	public bool ForceShow { get => GetValue(ForceShowProperty); set => SetValue(ForceShowProperty, value); }
 }

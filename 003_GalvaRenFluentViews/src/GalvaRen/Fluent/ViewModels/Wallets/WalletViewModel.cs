@@ -4,6 +4,9 @@ using System.Windows.Input;
 using System.Reactive.Linq;
 using GalvaRen.Fluent.Models.Wallets;
 using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Fluent.ViewModels.Wallets.Advanced;
+using GalvaRen.Fluent.ViewModels.Wallets.Advanced.WalletInfo;
+using GalvaRen.Fluent.ViewModels.Wallets.Settings;
 using GalvaRen.Fluent.ViewModels.Wallets.Home.History;
 using GalvaRen.Fluent.ViewModels.Wallets.Home.Tiles;
 using GalvaRen.Wallets;
@@ -19,15 +22,20 @@ public class WalletViewModel : RoutableViewModel
 	private IWalletModel? _walletModel;
 	private IReadOnlyList<object> _tiles = [];
 	private HistoryViewModel? _history;
+	private string _name;
 
 	public WalletViewModel(string name, WalletType walletType)
 	{
-		Name = name;
+		_name = name;
 		Title = name;
 		WalletType = walletType;
 	}
 
-	public string Name { get; }
+	public string Name
+	{
+		get => _name;
+		private set => this.RaiseAndSetIfChanged(ref _name, value);
+	}
 
 	public WalletType WalletType { get; }
 
@@ -70,6 +78,40 @@ public class WalletViewModel : RoutableViewModel
 		History = new HistoryViewModel(model);
 		WalletModel = model;
 		Observable.Interval(TimeSpan.FromSeconds(3)).StartWith(0).ObserveOn(TaskPoolScheduler.Default).Subscribe(_ => model.Synchronize());
+		Actions.Add(new WalletActionViewModel("Wallet Settings", ReactiveCommand.Create(() => NavigateTo(new WalletSettingsViewModel(this), NavigationTarget.DialogScreen, NavigationMode.Clear))));
+		Actions.Add(new WalletActionViewModel("Wallet Info", ReactiveCommand.Create(() => NavigateTo(new WalletInfoViewModel(wallet), NavigationTarget.DialogScreen, NavigationMode.Clear))));
+		Actions.Add(new WalletActionViewModel("Wallet Stats", ReactiveCommand.Create(() => NavigateTo(new WalletStatsViewModel(model), NavigationTarget.DialogScreen, NavigationMode.Clear))));
+		Actions.Add(new WalletActionViewModel("Rename", ReactiveCommand.Create(() => NavigateTo(new WalletRenameViewModel(this), NavigationTarget.CompactDialogScreen, NavigationMode.Clear))));
+	}
+
+	/// <summary>
+	/// Renames the wallet and its file; returns why not when the name can't be had.
+	/// </summary>
+	public string? Rename(string newName)
+	{
+		if (Services.WalletManager.ValidateName(newName, Name) is { } error)
+		{
+			return error;
+		}
+
+		try
+		{
+			if (WalletModel is { } model)
+			{
+				model.Wallet.Rename(newName);
+			}
+			else
+			{
+				Services.WalletManager.Rename(Services.WalletManager.Load(Name), newName);
+			}
+		}
+		catch (Exception ex) when (ex is IOException or InvalidOperationException or UnauthorizedAccessException)
+		{
+			return ex.Message;
+		}
+
+		Name = Title = newName.Trim();
+		return null;
 	}
 }
 

@@ -1,0 +1,49 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Media;
+
+namespace GalvaRen.Fluent.Controls;
+
+/// <summary>
+/// A labelled row of details with an icon and a button that copies CopyableContent; in privacy mode the content is masked.
+/// </summary>
+public class PreviewItem : ContentControl
+{
+	public static readonly StyledProperty<Geometry?> IconProperty = AvaloniaProperty.Register<PreviewItem, Geometry?>(nameof(Icon));
+	public static readonly StyledProperty<object?> LabelProperty = AvaloniaProperty.Register<PreviewItem, object?>(nameof(Label));
+	public static readonly StyledProperty<object?> CopyableContentProperty = AvaloniaProperty.Register<PreviewItem, object?>(nameof(CopyableContent));
+	public static readonly StyledProperty<bool> PrivacyModeEnabledProperty = AvaloniaProperty.Register<PreviewItem, bool>(nameof(PrivacyModeEnabled));
+	public static readonly StyledProperty<bool> IsCopyButtonEnabledProperty = AvaloniaProperty.Register<PreviewItem, bool>(nameof(IsCopyButtonEnabled), true);
+	public static readonly DirectProperty<PreviewItem, string?> CopyTextProperty = AvaloniaProperty.RegisterDirect<PreviewItem, string?>(nameof(CopyText), o => o.CopyText);
+
+	private string? _copyText;
+
+	public Geometry? Icon { get => GetValue(IconProperty); set => SetValue(IconProperty, value); }
+
+	public object? Label { get => GetValue(LabelProperty); set => SetValue(LabelProperty, value); }
+
+	public object? CopyableContent { get => GetValue(CopyableContentProperty); set => SetValue(CopyableContentProperty, value); }
+
+	public bool PrivacyModeEnabled { get => GetValue(PrivacyModeEnabledProperty); set => SetValue(PrivacyModeEnabledProperty, value); }
+
+	public bool IsCopyButtonEnabled { get => GetValue(IsCopyButtonEnabledProperty); set => SetValue(IsCopyButtonEnabledProperty, value); }
+
+	/// <summary>
+	/// What the copy button puts on the clipboard; null hides the button.
+	/// </summary>
+	public string? CopyText { get => _copyText; private set => SetAndRaise(CopyTextProperty, ref _copyText, value); }
+
+	protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
+	{
+		base.OnPropertyChanged(change);
+		if (change.Property == CopyableContentProperty || change.Property == PrivacyModeEnabledProperty || change.Property == IsCopyButtonEnabledProperty)
+		{
+			CopyText = IsCopyButtonEnabled && !PrivacyModeEnabled && CopyableContent switch
+			{
+				null => null,
+				System.Collections.IEnumerable items and not string => string.Join(", ", items.Cast<object>()),
+				var x => x.ToString(),
+			} is { Length: > 0 } text ? text : null;
+		}
+	}
+}
