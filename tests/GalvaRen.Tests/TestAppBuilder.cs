@@ -5,6 +5,9 @@ using GalvaRen.Fluent;
 
 [assembly: AvaloniaTestApplication(typeof(GalvaRen.Tests.TestAppBuilder))]
 
+// The tests share the program's static navigation state and services: one test class at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace GalvaRen.Tests;
 
 public class TestAppBuilder

@@ -133,6 +133,7 @@ public class WalletSettingsTests
 		var chain = (LocalChain)Services.Blockchain;
 		chain.Pay(wallet.GetAddress(wallet.GetNextKey(GalvaRen.Wallets.ScriptType.SegWit, isInternal: false)), Money.Coins(0.01m));
 		chain.Mine();
+		page.WalletModel.Synchronize();
 		chain.Pay(wallet.GetAddress(wallet.GetNextKey(GalvaRen.Wallets.ScriptType.SegWit, isInternal: false)), Money.Coins(0.02m));
 		page.WalletModel.Synchronize();
 

@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Media;
+using Avalonia.Styling;
 
 namespace GalvaRen.Fluent.Controls;
 
@@ -17,6 +18,12 @@ public class PreviewItem : ContentControl
 	public static readonly DirectProperty<PreviewItem, string?> CopyTextProperty = AvaloniaProperty.RegisterDirect<PreviewItem, string?>(nameof(CopyText), o => o.CopyText);
 
 	private string? _copyText;
+
+	public PreviewItem()
+	{
+		// Keys and descriptors are longer than a row: their text wraps.
+		Styles.Add(new Style(x => x.OfType<TextBlock>()) { Setters = { new Setter(TextBlock.TextWrappingProperty, TextWrapping.Wrap) } });
+	}
 
 	public Geometry? Icon { get => GetValue(IconProperty); set => SetValue(IconProperty, value); }
 

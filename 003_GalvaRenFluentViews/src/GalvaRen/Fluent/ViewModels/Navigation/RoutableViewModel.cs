@@ -100,12 +100,17 @@ public abstract class RoutableViewModel : ViewModelBase
 		NavigationState.Instance.Navigate(target).To(page, mode);
 
 	/// <summary>
-	/// Opens a dialog and returns its result to this page once the dialog closes.
+	/// Opens a dialog and returns its result to this page once the dialog closes; the page is inactive meanwhile
+	/// (its default button doesn't take the dialog's Enter).
 	/// </summary>
-	public Task<DialogResult<TResult>> NavigateDialogAsync<TResult>(DialogViewModelBase<TResult> dialog, NavigationTarget target = NavigationTarget.DialogScreen, NavigationMode mode = NavigationMode.Normal)
+	public async Task<DialogResult<TResult>> NavigateDialogAsync<TResult>(DialogViewModelBase<TResult> dialog, NavigationTarget target = NavigationTarget.DialogScreen, NavigationMode mode = NavigationMode.Normal)
 	{
+		var wasActive = IsActive && target != CurrentTarget;
+		IsActive &= !wasActive;
 		NavigateTo(dialog, target, mode);
-		return dialog.GetDialogResultAsync();
+		var result = await dialog.GetDialogResultAsync();
+		IsActive |= wasActive && Navigate().CurrentPage == this;
+		return result;
 	}
 
 	public virtual void OnNavigatedTo(bool isInHistory)
