@@ -1,3 +1,4 @@
+using System.Collections;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Media;
@@ -6,7 +7,7 @@ using Avalonia.Styling;
 namespace GalvaRen.Fluent.Controls;
 
 /// <summary>
-/// A labelled row of details with an icon and a button that copies CopyableContent; in privacy mode the content is masked.
+/// A labelled detail row with an icon and a button that copies CopyableContent.
 /// </summary>
 public class PreviewItem : ContentControl
 {
@@ -21,7 +22,7 @@ public class PreviewItem : ContentControl
 
 	public PreviewItem()
 	{
-		// Keys and descriptors are longer than a row: their text wraps.
+		// Keys, addresses and ids are longer than a row: their text wraps.
 		Styles.Add(new Style(x => x.OfType<TextBlock>()) { Setters = { new Setter(TextBlock.TextWrappingProperty, TextWrapping.Wrap) } });
 	}
 
@@ -36,21 +37,22 @@ public class PreviewItem : ContentControl
 	public bool IsCopyButtonEnabled { get => GetValue(IsCopyButtonEnabledProperty); set => SetValue(IsCopyButtonEnabledProperty, value); }
 
 	/// <summary>
-	/// What the copy button puts on the clipboard; null hides the button.
+	/// CopyableContent as text; a list is joined with commas.
 	/// </summary>
 	public string? CopyText { get => _copyText; private set => SetAndRaise(CopyTextProperty, ref _copyText, value); }
 
 	protected override void OnPropertyChanged(AvaloniaPropertyChangedEventArgs change)
 	{
 		base.OnPropertyChanged(change);
-		if (change.Property == CopyableContentProperty || change.Property == PrivacyModeEnabledProperty || change.Property == IsCopyButtonEnabledProperty)
+		if (change.Property == CopyableContentProperty)
 		{
-			CopyText = IsCopyButtonEnabled && !PrivacyModeEnabled && CopyableContent switch
+			CopyText = CopyableContent switch
 			{
 				null => null,
-				System.Collections.IEnumerable items and not string => string.Join(", ", items.Cast<object>()),
-				var x => x.ToString(),
-			} is { Length: > 0 } text ? text : null;
+				string text => text,
+				IEnumerable items => string.Join(", ", items.Cast<object>()),
+				var other => other.ToString()
+			};
 		}
 	}
 }

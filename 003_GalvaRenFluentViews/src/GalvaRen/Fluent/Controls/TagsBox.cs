@@ -142,6 +142,7 @@ public class TagsBox : TemplatedControl
 	{
 		base.OnAttachedToVisualTree(e);
 		Observe(Items);
+		UpdateTags();
 	}
 
 	protected override void OnDetachedFromVisualTree(VisualTreeAttachmentEventArgs e)
@@ -200,10 +201,7 @@ public class TagsBox : TemplatedControl
 		}
 
 		Items!.Add(item);
-		if (Items is not INotifyCollectionChanged)
-		{
-			UpdateTags();
-		}
+		UpdateTags();
 
 		return true;
 	}
@@ -263,10 +261,7 @@ public class TagsBox : TemplatedControl
 		{
 			e.Handled = true;
 			items.RemoveAt(items.Count - 1);
-			if (items is not INotifyCollectionChanged)
-			{
-				UpdateTags();
-			}
+			UpdateTags();
 		}
 	}
 
@@ -395,10 +390,7 @@ public class TagsBox : TemplatedControl
 		delete.Click += (_, _) =>
 		{
 			items.RemoveAt(index);
-			if (items is not INotifyCollectionChanged)
-			{
-				UpdateTags();
-			}
+			UpdateTags();
 		};
 		return new TagControl { Content = new StackPanel { Orientation = Avalonia.Layout.Orientation.Horizontal, Children = { new TextBlock { Text = items[index] }, delete } } };
 	}
