@@ -26,8 +26,5 @@ public class PrivacyContentControl : ContentControl
 
 	public static readonly StyledProperty<bool> ForceShowProperty = AvaloniaProperty.Register<PrivacyContentControl, bool>(nameof(ForceShow));
 
-	/// <summary>
-	/// Shows the content even where a privacy mode would hide it.
-	/// </summary>
 	public bool ForceShow { get => GetValue(ForceShowProperty); set => SetValue(ForceShowProperty, value); }
 }

@@ -1,12 +1,13 @@
 namespace GalvaRen.Fluent.Models.Wallets;
 
 /// <summary>
-/// A kind of address the wallet makes, as the UI names it.
+/// The kind of address a key makes, as the UI names it.
 /// </summary>
-public record ScriptType(string Name, string ShortName, GalvaRen.Wallets.ScriptType Type)
+public record ScriptType(string Name, string ShortName)
 {
-	public static readonly ScriptType SegWit = new("Native SegWit", "SW", GalvaRen.Wallets.ScriptType.SegWit);
-	public static readonly ScriptType Taproot = new("Taproot", "TR", GalvaRen.Wallets.ScriptType.Taproot);
+	public static ScriptType SegWit { get; } = new("Native SegWit", "SW");
 
-	public static ScriptType From(GalvaRen.Wallets.ScriptType type) => type == GalvaRen.Wallets.ScriptType.SegWit ? SegWit : Taproot;
+	public static ScriptType Taproot { get; } = new("Taproot", "TR");
+
+	public static ScriptType From(GalvaRen.Wallets.ScriptType type) => type == GalvaRen.Wallets.ScriptType.Taproot ? Taproot : SegWit;
 }

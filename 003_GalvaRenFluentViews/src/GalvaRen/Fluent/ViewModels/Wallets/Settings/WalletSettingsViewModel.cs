@@ -30,7 +30,7 @@ public class WalletSettingsViewModel : RoutableViewModel
 		IsWatchOnly = _wallet.IsWatchOnly;
 		IsHardwareWallet = _wallet.File.Type == WalletType.Hardware;
 		ReceiveScriptTypes = _wallet.File.AccountKeys.Select(a => ScriptType.From(a.ScriptType)).ToList();
-		ChangeScriptPubKeyTypes = [PreferredScriptPubKeyType.Automatic, .. ReceiveScriptTypes.Select(t => Enum.Parse<PreferredScriptPubKeyType>(t.Type.ToString()))];
+		ChangeScriptPubKeyTypes = [PreferredScriptPubKeyType.Automatic, .. _wallet.File.AccountKeys.Select(a => Enum.Parse<PreferredScriptPubKeyType>(a.ScriptType.ToString()))];
 		this.WhenAnyValue(x => x.WalletName).Skip(1).Subscribe(name => SetError(nameof(WalletName), Services.WalletManager.ValidateName(name, _walletViewModel.Name)));
 
 		NextCommand = ReactiveCommand.Create(() =>
@@ -91,7 +91,7 @@ public class WalletSettingsViewModel : RoutableViewModel
 	public ScriptType DefaultReceiveScriptType
 	{
 		get => ScriptType.From(_wallet.File.PreferredScriptType);
-		set => Set(() => _wallet.File.PreferredScriptType = value.Type);
+		set => Set(() => _wallet.File.PreferredScriptType = value == ScriptType.Taproot ? GalvaRen.Wallets.ScriptType.Taproot : GalvaRen.Wallets.ScriptType.SegWit);
 	}
 
 	public IReadOnlyList<PreferredScriptPubKeyType> ChangeScriptPubKeyTypes { get; }
