@@ -92,4 +92,14 @@ public class CoinJoinSettings
 	public bool RedCoinIsolation { get; set; }
 
 	public int FeeRateMedianTimeFrameHours { get; set; }
+
+	/// <summary>
+	/// Coins (outpoints "txid-index") the user marked never to join a coinjoin.
+	/// </summary>
+	public List<string> ExcludedCoins { get; set; } = [];
+
+	/// <summary>
+	/// Coinjoins stop while the confirmed balance is below this (BTC).
+	/// </summary>
+	public decimal StopThreshold { get; set; }
 }

@@ -2,9 +2,11 @@ using System.ComponentModel;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using GalvaRen.Blockchain;
+using GalvaRen.CoinJoin;
 using GalvaRen.Logging;
 using GalvaRen.Models;
 using GalvaRen.Stubs.Chain;
+using GalvaRen.Stubs.CoinJoin;
 using GalvaRen.Wallets;
 using NBitcoin;
 
@@ -28,6 +30,11 @@ public static class Services
 	public static IBlockchain Blockchain { get; set; } = null!;
 
 	public static IFeeRateProvider FeeRateProvider { get; set; } = null!;
+
+	/// <summary>
+	/// The opened wallets' coinjoin clients and the coordinator (stand-in) they join.
+	/// </summary>
+	public static CoinJoinManager CoinJoinManager { get; private set; } = null!;
 
 	/// <summary>
 	/// The BTC/USD rate, refreshed from the exchange-rate provider.
@@ -67,6 +74,7 @@ public static class Services
 		WalletManager = new WalletManager(DataDir);
 		Blockchain = new LocalChain(DataDir, Network);
 		FeeRateProvider = new FeeRateProvider(DataDir, Config.FeeRateEstimationProvider);
+		CoinJoinManager = new CoinJoinManager(new LocalCoordinator((LocalChain)Blockchain, FeeRateProvider), () => Config);
 	}
 
 	/// <summary>

@@ -1,3 +1,4 @@
+using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using Avalonia.Controls;
 using GalvaRen.Fluent.ViewModels.AddWallet;
@@ -48,6 +49,8 @@ public class MainViewModel : ViewModelBase
 		IsMainContentEnabled
 			.CombineLatest(NavBar.Wallets.WhenAnyValue(x => x.Count), (enabled, wallets) => !enabled && wallets == 0)
 			.Subscribe(x => IsOobeBackgroundVisible = x);
+
+		Services.CoinJoinManager.StateChanged += (_, _) => RxApp.MainThreadScheduler.Schedule(() => IsCoinJoinActive = Services.CoinJoinManager.IsAnyActive);
 
 		NetworkBadgeName = Services.Network == Network.Main ? null : Services.Network.Name;
 

@@ -58,7 +58,7 @@ public class WalletViewModel : RoutableViewModel
 
 	public CoinJoinStateViewModel CoinJoinStateViewModel { get; } = new();
 
-	public IObservable<bool> IsMusicBoxVisible { get; } = Observable.Return(false);
+	public IObservable<bool> IsMusicBoxVisible => this.WhenAnyValue(x => x.WalletModel).Select(m => m is { Wallet.IsWatchOnly: false });
 
 	public static WalletViewModel Create(string name, WalletType walletType) =>
 		walletType == WalletType.Hardware ? new HardwareWalletViewModel(name) : new WalletViewModel(name, walletType);
@@ -72,6 +72,13 @@ public class WalletViewModel : RoutableViewModel
 		Tiles = [model, new BtcPriceTileViewModel(), new PrivacyControlTileViewModel(model)];
 		History = new HistoryViewModel(model);
 		WalletModel = model;
+		var coinJoin = Services.CoinJoinManager.GetClient(wallet);
+		CoinJoinStateViewModel.Open(coinJoin);
+		if (wallet.File.CoinJoin.AutoCoinJoin && !wallet.IsWatchOnly)
+		{
+			coinJoin.Start(Services.CoinJoinManager.AutoStartDelay);
+		}
+
 		Observable.Interval(TimeSpan.FromSeconds(3)).StartWith(0).ObserveOn(TaskPoolScheduler.Default).Subscribe(_ => model.Synchronize());
 	}
 }

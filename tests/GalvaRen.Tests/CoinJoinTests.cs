@@ -1,0 +1,88 @@
+using GalvaRen.CoinJoin;
+using GalvaRen.Models;
+using GalvaRen.Stubs.Chain;
+using GalvaRen.Stubs.CoinJoin;
+using GalvaRen.Wallets;
+using NBitcoin;
+
+namespace GalvaRen.Tests;
+
+public class CoinJoinTests
+{
+	private static readonly Network Regtest = Network.RegTest;
+	private readonly string _dataDir = Path.Combine(Path.GetTempPath(), "galvaren-coinjoin-" + Guid.NewGuid().ToString("N"));
+	private readonly LocalChain _chain;
+	private readonly Wallet _wallet;
+	private readonly CoinJoinClient _client;
+	private PersistentConfig _config = new();
+
+	public CoinJoinTests()
+	{
+		_chain = new LocalChain(_dataDir, Regtest);
+		var manager = new WalletManager(_dataDir);
+		var file = WalletKeys.Create("cj", new Mnemonic(Wordlist.English, WordCount.Twelve).DeriveExtKey("pw"), "pw", Regtest);
+		manager.Add(file);
+		_wallet = new Wallet(file, manager, _chain);
+		_wallet.Login("pw");
+		_client = new CoinJoinClient(_wallet, new LocalCoordinator(_chain, new FeeRateProvider(_dataDir, "StandIn")), () => _config);
+	}
+
+	private WalletCoin[] Fund(params decimal[] amounts)
+	{
+		foreach (var amount in amounts)
+		{
+			_chain.Pay(_wallet.GetAddress(_wallet.GetNextKey(GalvaRen.Wallets.ScriptType.SegWit, isInternal: false)), Money.Coins(amount));
+			_wallet.Synchronize();
+		}
+
+		_chain.Mine();
+		_wallet.Synchronize();
+		return _wallet.Coins.ToArray();
+	}
+
+	[Fact]
+	public void RoundRegistersTheCoinsPaysTheQueuedPaymentAndRaisesTheScores()
+	{
+		var coins = Fund(0.1m, 0.05m);
+		var destination = new Key().PubKey.GetAddress(ScriptPubKeyType.Segwit, Regtest);
+		var payment = _client.AddPayment(destination, Money.Coins(0.01m));
+
+		var txId = _client.RunRound();
+
+		var coinjoin = _chain.GetTransaction(txId!)!.Transaction;
+		Assert.All(coins, c => Assert.Contains(coinjoin.Inputs, i => i.PrevOut == c.Coin.Outpoint));
+		Assert.True(coinjoin.Inputs.Count >= 21);
+		Assert.Contains(coinjoin.Outputs, o => o.ScriptPubKey == destination.ScriptPubKey && o.Value == Money.Coins(0.01m));
+		Assert.Equal((CoinJoinPaymentState.Completed, txId), (payment.State, payment.TransactionId));
+		Assert.All(_wallet.Coins, c => Assert.True(c.AnonymityScore > 1));
+		Assert.All(_wallet.Coins, c => Assert.Equal(txId, c.Coin.Outpoint.Hash));
+		var fee = Money.Coins(0.14m) - _wallet.Balance;
+		Assert.InRange(fee.Satoshi, 1, 20_000);
+	}
+
+	[Fact]
+	public void ExcludedCoinsRedCoinIsolationAndTheSettingsLimitsHold()
+	{
+		var coins = Fund(0.3m, 0.2m, 0.1m);
+		var largest = coins.MaxBy(c => c.Amount)!;
+		_wallet.File.CoinJoin.ExcludedCoins.Add(largest.Coin.Outpoint.ToString());
+		_wallet.File.CoinJoin.RedCoinIsolation = true;
+
+		var selected = Assert.Single(_client.SelectCoins(new FeeRate(10m)));
+		Assert.Equal(Money.Coins(0.2m), selected.Amount);
+
+		_config = new PersistentConfig { AbsoluteMinInputCount = 50 };
+		Assert.Null(_client.RunRound());
+		Assert.Contains("at least 50", _client.StatusText);
+		_config = new PersistentConfig { MaxCoinJoinMiningFeeRate = 1 };
+		Assert.Null(_client.RunRound());
+		Assert.Contains("above the maximum", _client.StatusText);
+
+		_config = new PersistentConfig();
+		var txId = _client.RunRound();
+		Assert.NotNull(txId);
+		Assert.Single(_wallet.Coins, c => c.AnonymityScore == 1 && c.Coin.Outpoint == largest.Coin.Outpoint);
+		Assert.Single(_wallet.Coins, c => c.AnonymityScore == 1 && c.Amount == Money.Coins(0.1m));
+		Assert.DoesNotContain(_chain.GetTransaction(txId!)!.Transaction.Inputs, i => i.PrevOut == largest.Coin.Outpoint);
+	}
+}
