@@ -4,8 +4,10 @@ using System.Windows.Input;
 using System.Reactive.Linq;
 using GalvaRen.Fluent.Models.Wallets;
 using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Fluent.ViewModels.Wallets.CoinJoinPayment;
 using GalvaRen.Fluent.ViewModels.Wallets.Home.History;
 using GalvaRen.Fluent.ViewModels.Wallets.Home.Tiles;
+using GalvaRen.Fluent.ViewModels.Wallets.Settings;
 using GalvaRen.Wallets;
 using ReactiveUI;
 
@@ -80,6 +82,8 @@ public class WalletViewModel : RoutableViewModel
 		}
 
 		Observable.Interval(TimeSpan.FromSeconds(3)).StartWith(0).ObserveOn(TaskPoolScheduler.Default).Subscribe(_ => model.Synchronize());
+		Actions.Add(new WalletActionViewModel("Coinjoin Settings", ReactiveCommand.Create(() => NavigateTo(new CoinJoinSettingsPageViewModel(model), NavigationTarget.DialogScreen))));
+		Actions.Add(new WalletActionViewModel("Coinjoin Payments", ReactiveCommand.Create(() => NavigateTo(new CoinJoinPaymentsViewModel(coinJoin), NavigationTarget.DialogScreen))));
 	}
 }
 
