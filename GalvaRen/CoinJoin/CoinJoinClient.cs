@@ -75,7 +75,7 @@ public class CoinJoinClient
 	/// </summary>
 	public bool IsAutoWaiting { get; private set; }
 
-	public bool IsActive => Status is CoinJoinStatus.Waiting or CoinJoinStatus.InRound;
+	public bool IsActive => Status is (CoinJoinStatus.Waiting or CoinJoinStatus.InRound) && !IsAutoWaiting;
 
 	/// <summary>
 	/// Once connections are confirmed the round can't be left without harm to the others.
@@ -143,6 +143,13 @@ public class CoinJoinClient
 
 		lock (_lock)
 		{
+			if (_loop is not null && IsAutoWaiting && !(delay > TimeSpan.Zero))
+			{
+				_loop.Cancel();
+				_loop = null;
+				IsAutoWaiting = false;
+			}
+
 			if (_loop is null)
 			{
 				_loop = new CancellationTokenSource();

@@ -1,4 +1,18 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
 using GalvaRen.CoinJoin;
+using GalvaRen.Fluent;
+using GalvaRen.Fluent.Models.Wallets;
+using GalvaRen.Fluent.ViewModels;
+using GalvaRen.Fluent.ViewModels.Login;
+using GalvaRen.Fluent.ViewModels.Wallets;
+using GalvaRen.Fluent.ViewModels.Wallets.CoinJoinPayment;
+using GalvaRen.Fluent.ViewModels.Wallets.Coinjoins;
+using GalvaRen.Fluent.ViewModels.Wallets.Home.Tiles;
+using GalvaRen.Fluent.Views.Wallets.Coinjoins;
+using GalvaRen.Fluent.Views.Wallets.Coinjoins.Columns;
 using GalvaRen.Models;
 using GalvaRen.Stubs.Chain;
 using GalvaRen.Stubs.CoinJoin;
@@ -84,5 +98,65 @@ public class CoinJoinTests
 		Assert.Single(_wallet.Coins, c => c.AnonymityScore == 1 && c.Coin.Outpoint == largest.Coin.Outpoint);
 		Assert.Single(_wallet.Coins, c => c.AnonymityScore == 1 && c.Amount == Money.Coins(0.1m));
 		Assert.DoesNotContain(_chain.GetTransaction(txId!)!.Transaction.Inputs, i => i.PrevOut == largest.Coin.Outpoint);
+	}
+}
+
+public class CoinJoinPageTests
+{
+	private static async Task WaitAsync(Func<bool> condition, int tries = 500)
+	{
+		for (var i = 0; i < tries && !condition(); i++)
+		{
+			await Task.Delay(20);
+			Dispatcher.UIThread.RunJobs();
+		}
+	}
+
+	[AvaloniaFact]
+	public async Task PlayRunsARoundWhoseCoinsShowAndAQueuedPaymentWaitsForTheNext()
+	{
+		var name = $"Coinjoin {Guid.NewGuid():N}";
+		Services.WalletManager.Add(WalletKeys.Create(name, new Mnemonic(Wordlist.English, WordCount.Twelve).DeriveExtKey("pw"), "pw", Services.Network));
+		var main = new MainViewModel();
+		main.NavBar.SelectedWallet = main.NavBar.Wallets.Single(w => w.Name == name);
+		var login = Assert.IsType<LoginViewModel>(main.MainScreen.CurrentPage);
+		login.Password = "pw";
+		login.NextCommand!.Execute(null);
+		await WaitAsync(() => main.MainScreen.CurrentPage is WalletViewModel);
+		var page = Assert.IsType<WalletViewModel>(main.MainScreen.CurrentPage);
+		var wallet = page.WalletModel!.Wallet;
+		var chain = (LocalChain)Services.Blockchain;
+		chain.Pay(wallet.GetAddress(wallet.GetNextKey(GalvaRen.Wallets.ScriptType.SegWit, isInternal: false)), Money.Coins(0.05m));
+		chain.Mine();
+		page.WalletModel.Synchronize();
+
+		page.Actions.Single(a => a.Title == "Coinjoin Payments").Command.Execute(null);
+		var payments = Assert.IsType<CoinJoinPaymentsViewModel>(main.DialogScreen.CurrentPage);
+		payments.AddPaymentCommand.Execute(null);
+		var add = Assert.IsType<AddCoinJoinPaymentViewModel>(main.DialogScreen.CurrentPage);
+		add.To = "not an address";
+		Assert.True(add.HasErrors);
+		add.To = new Key().PubKey.GetAddress(ScriptPubKeyType.Segwit, Services.Network).ToString();
+		add.AmountBtc = 0.1m;
+		add.NextCommand!.Execute(null);
+		await WaitAsync(() => payments.HasPendingPayments);
+		Assert.Same(payments, main.DialogScreen.CurrentPage);
+
+		page.CoinJoinStateViewModel.PlayCommand.Execute(null);
+		await WaitAsync(() => page.History!.Items.Any(i => i.Transaction.Type == TransactionType.Coinjoin), 1500);
+
+		Assert.True(main.IsCoinJoinActive);
+		Assert.Contains(page.History!.Items, i => i.Transaction.Type == TransactionType.Coinjoin);
+		Assert.True(((PrivacyControlTileViewModel)page.Tiles[2]).HasPrivateBalance);
+		Assert.True(payments.HasPendingPayments);
+		var coinjoin = page.History.Items.First(i => i.Transaction.Type == TransactionType.Coinjoin).Transaction.WalletTransaction.Transaction;
+		var window = new Window { Content = new CoinjoinCoinListView { DataContext = CoinjoinCoinListViewModel.ForOutputs(wallet, coinjoin) } };
+		window.Show();
+		Dispatcher.UIThread.RunJobs();
+		Assert.Contains(window.GetVisualDescendants().OfType<AnonymityScoreColumnView>(), v => v.IsVisible);
+
+		page.CoinJoinStateViewModel.StopCommand.Execute(null);
+		await WaitAsync(() => !page.CoinJoinStateViewModel.IsRunning);
+		Assert.Equal(("Coinjoin is stopped", false), (page.CoinJoinStateViewModel.StatusText, page.CoinJoinStateViewModel.IsRunning));
 	}
 }

@@ -1,5 +1,6 @@
 using System.Linq.Expressions;
 using System.Reactive.Linq;
+using GalvaRen.Fluent.ViewModels.Dialogs;
 using GalvaRen.Fluent.ViewModels.Navigation;
 using GalvaRen.Fluent.ViewModels.Scheme;
 using GalvaRen.Fluent.ViewModels.SearchBar.SearchItems;
@@ -17,6 +18,7 @@ public static class SearchItemProvider
 	public static IEnumerable<ISearchItem> GetItems()
 	{
 		yield return new ActionableItem("Scheme Console", "Run Scheme scripts", () => RoutableViewModel.NavigateTo(new SchemeConsoleViewModel(), NavigationTarget.HomeScreen, NavigationMode.Clear), "Advanced", ["scheme", "console", "script", "repl", "lisp"]) { Icon = "entities_regular" };
+		yield return new ActionableItem("About: Advanced Information", "Coordinator, Bitcoin node and hardware-wallet interface versions", () => RoutableViewModel.NavigateTo(new AboutAdvancedInfoViewModel(), NavigationTarget.DialogScreen), "Help", ["about", "version", "coordinator", "advanced", "hwi"]) { Icon = "info_regular" };
 
 		ISearchItem[] settings =
 		[
