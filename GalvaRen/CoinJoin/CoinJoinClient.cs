@@ -361,7 +361,7 @@ public class CoinJoinClient
 			OutputWallet.Synchronize();
 		}
 
-		SetStatus($"Coinjoin {txId} was broadcast");
+		SetStatus($"Coinjoin {txId.ToString()[..8]}… broadcast");
 		return txId;
 	}
 

@@ -18,7 +18,6 @@ public class CoinJoinPaymentsViewModel : RoutableViewModel
 	{
 		_client = client;
 		Title = "Coinjoin Payments";
-		EnableBack = true;
 		AddPaymentCommand = ReactiveCommand.Create(() => Navigate().To(new AddCoinJoinPaymentViewModel(client)));
 		RemovePaymentCommand = ReactiveCommand.Create<CoinJoinPaymentViewModel>(p => client.RemovePayment(p.Payment));
 		NextCommand = ReactiveCommand.Create(() => Navigate().Clear());

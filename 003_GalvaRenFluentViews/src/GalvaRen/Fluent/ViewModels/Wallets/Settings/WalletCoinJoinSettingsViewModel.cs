@@ -166,7 +166,6 @@ public class CoinJoinSettingsPageViewModel : Navigation.RoutableViewModel
 	public CoinJoinSettingsPageViewModel(IWalletModel wallet)
 	{
 		Title = "Coinjoin Settings";
-		EnableBack = true;
 		EnableCancel = true;
 		Settings = new WalletCoinJoinSettingsViewModel(wallet);
 		NextCommand = ReactiveCommand.Create(() => Navigate().Clear());
