@@ -14,7 +14,7 @@ public class TransactionHistoryItemViewModel : HistoryItemViewModelBase
 	{
 		CanBeSpedUp = transaction.CanSpeedUpTransaction && FeeBumper.CanSpeedUp(wallet.Wallet, transaction.WalletTransaction);
 		HasBeenSpedUp = FeeBumper.HasBeenSpedUp(wallet.Wallet, transaction.WalletTransaction);
-		ShowDetailsCommand = ReactiveCommand.Create(() => RoutableViewModel.NavigateTo(new TransactionDetailsViewModel(wallet, transaction), NavigationTarget.DialogScreen));
+		ShowDetailsCommand = ReactiveCommand.Create(() => RoutableViewModel.NavigateTo(transaction.Type == TransactionType.Coinjoin ? new CoinJoinsDetailsViewModel(wallet, transaction) : new TransactionDetailsViewModel(wallet, transaction), NavigationTarget.DialogScreen));
 		SpeedUpTransactionCommand = ReactiveCommand.Create(() => OpenFeeBump("Speed Up Transaction", () =>
 			new SpeedUpTransactionDialogViewModel(wallet.Wallet, FeeBumper.SpeedUp(wallet.Wallet, transaction.WalletTransaction, NextBlockFeeRate()))));
 		CancelTransactionCommand = ReactiveCommand.Create(() => OpenFeeBump("Cancel Transaction", () =>
