@@ -1,5 +1,6 @@
 using System.Linq.Expressions;
 using System.Reactive.Linq;
+using GalvaRen.Fluent.ViewModels.Dialogs;
 using GalvaRen.Fluent.ViewModels.Navigation;
 using GalvaRen.Fluent.ViewModels.Scheme;
 using GalvaRen.Fluent.ViewModels.SearchBar.SearchItems;
@@ -19,6 +20,7 @@ public static class SearchItemProvider
 	{
 		yield return new ActionableItem("Scheme Console", "Run Scheme scripts", () => RoutableViewModel.NavigateTo(new SchemeConsoleViewModel(), NavigationTarget.HomeScreen, NavigationMode.Clear), "Advanced", ["scheme", "console", "script", "repl", "lisp"]) { Icon = "entities_regular" };
 		yield return new ActionableItem("Broadcast Transaction", "Broadcast a signed transaction from a file or the clipboard", () => RoutableViewModel.NavigateTo(new LoadTransactionViewModel(), NavigationTarget.DialogScreen), "Advanced", ["broadcast", "transaction", "load", "import", "hex", "psbt", "send"]) { Icon = "clipboard_text_regular" };
+		yield return new ActionableItem("About: Advanced Information", "Coordinator, Bitcoin node and hardware-wallet interface versions", () => RoutableViewModel.NavigateTo(new AboutAdvancedInfoViewModel(), NavigationTarget.DialogScreen), "Help", ["about", "version", "coordinator", "advanced", "hwi"]) { Icon = "info_regular" };
 
 		ISearchItem[] settings =
 		[

@@ -7,8 +7,10 @@ using GalvaRen.Fluent.ViewModels.Navigation;
 using GalvaRen.Fluent.ViewModels.Wallets.Advanced;
 using GalvaRen.Fluent.ViewModels.Wallets.Advanced.WalletInfo;
 using GalvaRen.Fluent.ViewModels.Wallets.Settings;
+using GalvaRen.Fluent.ViewModels.Wallets.CoinJoinPayment;
 using GalvaRen.Fluent.ViewModels.Wallets.Home.History;
 using GalvaRen.Fluent.ViewModels.Wallets.Home.Tiles;
+using GalvaRen.Fluent.ViewModels.Wallets.Settings;
 using GalvaRen.Wallets;
 using ReactiveUI;
 
@@ -66,7 +68,7 @@ public class WalletViewModel : RoutableViewModel
 
 	public CoinJoinStateViewModel CoinJoinStateViewModel { get; } = new();
 
-	public IObservable<bool> IsMusicBoxVisible { get; } = Observable.Return(false);
+	public IObservable<bool> IsMusicBoxVisible => this.WhenAnyValue(x => x.WalletModel).Select(m => m is { Wallet.IsWatchOnly: false });
 
 	public static WalletViewModel Create(string name, WalletType walletType) =>
 		walletType == WalletType.Hardware ? new HardwareWalletViewModel(name) : new WalletViewModel(name, walletType);
@@ -87,7 +89,15 @@ public class WalletViewModel : RoutableViewModel
 		Actions.Add(new WalletActionViewModel("Wallet Info", ReactiveCommand.Create(() => NavigateTo(new WalletInfoViewModel(wallet), NavigationTarget.DialogScreen, NavigationMode.Clear))));
 		Actions.Add(new WalletActionViewModel("Wallet Stats", ReactiveCommand.Create(() => NavigateTo(new WalletStatsViewModel(model), NavigationTarget.DialogScreen, NavigationMode.Clear))));
 		Actions.Add(new WalletActionViewModel("Rename", ReactiveCommand.Create(() => NavigateTo(new WalletRenameViewModel(this), NavigationTarget.CompactDialogScreen, NavigationMode.Clear))));
+		var coinJoin = Services.CoinJoinManager.GetClient(wallet);
+		CoinJoinStateViewModel.Open(coinJoin);
+		if (wallet.File.CoinJoin.AutoCoinJoin && !wallet.IsWatchOnly)
+		{
+			coinJoin.Start(Services.CoinJoinManager.AutoStartDelay);
+		}
+
 		Observable.Interval(TimeSpan.FromSeconds(3)).StartWith(0).ObserveOn(TaskPoolScheduler.Default).Subscribe(_ => model.Synchronize());
+		Actions.Add(new WalletActionViewModel("Coinjoin Payments", ReactiveCommand.Create(() => NavigateTo(new CoinJoinPaymentsViewModel(coinJoin), NavigationTarget.DialogScreen))));
 	}
 
 	/// <summary>

@@ -28,6 +28,7 @@ public class WalletSettingsViewModel : RoutableViewModel
 		_walletName = walletViewModel.Name;
 		Title = "Wallet Settings";
 		IsWatchOnly = _wallet.IsWatchOnly;
+		CoinJoinSettings = new WalletCoinJoinSettingsViewModel(walletViewModel.WalletModel);
 		IsHardwareWallet = _wallet.File.Type == WalletType.Hardware;
 		ReceiveScriptTypes = _wallet.File.AccountKeys.Select(a => ScriptType.From(a.ScriptType)).ToList();
 		ChangeScriptPubKeyTypes = [PreferredScriptPubKeyType.Automatic, .. _wallet.File.AccountKeys.Select(a => Enum.Parse<PreferredScriptPubKeyType>(a.ScriptType.ToString()))];
@@ -53,9 +54,9 @@ public class WalletSettingsViewModel : RoutableViewModel
 	public bool IsWatchOnly { get; }
 
 	/// <summary>
-	/// The Coinjoin tab's settings; none until the coinjoin settings view is in.
+	/// The Coinjoin tab's settings.
 	/// </summary>
-	public object? CoinJoinSettings { get; }
+	public WalletCoinJoinSettingsViewModel CoinJoinSettings { get; }
 
 	public string WalletName
 	{
