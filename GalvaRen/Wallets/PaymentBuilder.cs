@@ -78,6 +78,32 @@ public static class PaymentBuilder
 	public static Transaction Sign(Wallet wallet, BuiltPayment payment) =>
 		wallet.CreateTransactionBuilder(payment.SpentCoins).SignTransaction(payment.Transaction);
 
+	/// <summary>
+	/// The payment as a PSBT with the key paths of its inputs, for a hardware wallet to sign.
+	/// </summary>
+	public static PSBT CreatePsbt(Wallet wallet, BuiltPayment payment)
+	{
+		var psbt = PSBT.FromTransaction(payment.Transaction, wallet.Network).AddCoins(payment.SpentCoins.Select(c => (ICoin)c.Coin).ToArray());
+		var fingerprint = HDFingerprint.Parse(wallet.File.MasterFingerprint);
+		foreach (var coin in payment.SpentCoins)
+		{
+			var input = psbt.Inputs.FindIndexedInput(coin.Coin.Outpoint)!;
+			var path = new RootedKeyPath(fingerprint, wallet.GetKeyPath(coin.Key));
+			var pubKey = wallet.GetPubKey(coin.Key);
+			if (coin.Key.ScriptType == ScriptType.SegWit)
+			{
+				input.AddKeyPath(pubKey, path);
+			}
+			else
+			{
+				input.TaprootInternalKey = pubKey.TaprootInternalKey;
+				input.HDTaprootKeyPaths.Add(pubKey.TaprootInternalKey.AsTaprootPubKey(), new TaprootKeyPath(path));
+			}
+		}
+
+		return psbt;
+	}
+
 	private static bool IsAddressOf(string text, Network network)
 	{
 		try

@@ -5,6 +5,8 @@ using GalvaRen.Fluent.Models.Wallets;
 using GalvaRen.Fluent.ViewModels.CoinControl;
 using GalvaRen.Fluent.ViewModels.Dialogs.Base;
 using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Models;
+using GalvaRen.Stubs.HardwareWallet;
 using GalvaRen.Wallets;
 using NBitcoin;
 using ReactiveUI;
@@ -109,8 +111,13 @@ public class TransactionPreviewViewModel : RoutableViewModel
 		IsBusy = true;
 		try
 		{
-			var signed = PaymentBuilder.Sign(_info.Wallet, Payment);
+			var signed = _info.Wallet.File.Type == WalletType.Hardware ? await Task.Run(SignOnDevice) : PaymentBuilder.Sign(_info.Wallet, Payment);
 			await Task.Run(() => _info.Wallet.Broadcast(signed, _info.Labels));
+		}
+		catch (HardwareWalletException ex)
+		{
+			await this.ShowErrorAsync(Title, ex.Message, "The hardware wallet didn't sign.");
+			return;
 		}
 		catch (InvalidOperationException ex)
 		{
@@ -124,4 +131,23 @@ public class TransactionPreviewViewModel : RoutableViewModel
 
 		Navigate().To(new SendSuccessViewModel(), NavigationMode.Clear);
 	}
+
+	/// <summary>
+	/// A hardware wallet signs on its device, found by the wallet's fingerprint among the plugged-in ones.
+	/// </summary>
+	private Transaction SignOnDevice()
+	{
+		var setting = ConfigFile.Load<PersistentConfig>(Services.Config.FilePath).HardwareWalletDevice;
+		var device = HardwareWalletDevice.Enumerate(setting).FirstOrDefault(d => d.Fingerprint.ToString() == _info.Wallet.File.MasterFingerprint)
+			?? throw new HardwareWalletException("The hardware wallet of this wallet is not connected. Plug it in, unlock it and try again.");
+		var psbt = device.SignPsbt(PaymentBuilder.CreatePsbt(_info.Wallet, Payment));
+		if (!psbt.TryFinalize(out _))
+		{
+			throw new HardwareWalletException("The hardware wallet didn't sign every input of this transaction.");
+		}
+
+		return psbt.ExtractTransaction();
+	}
+
+	private sealed class HardwareWalletException(string message) : Exception(message);
 }
