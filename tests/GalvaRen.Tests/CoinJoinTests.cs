@@ -11,6 +11,7 @@ using GalvaRen.Fluent.ViewModels.Wallets;
 using GalvaRen.Fluent.ViewModels.Wallets.CoinJoinPayment;
 using GalvaRen.Fluent.ViewModels.Wallets.Home.History.Details;
 using GalvaRen.Fluent.ViewModels.Wallets.Home.Tiles;
+using GalvaRen.Fluent.ViewModels.Wallets.Settings;
 using GalvaRen.Fluent.Views.Wallets.Coinjoins.Columns;
 using GalvaRen.Models;
 using GalvaRen.Stubs.Chain;
@@ -25,6 +26,7 @@ public class CoinJoinTests
 	private static readonly Network Regtest = Network.RegTest;
 	private readonly string _dataDir = Path.Combine(Path.GetTempPath(), "galvaren-coinjoin-" + Guid.NewGuid().ToString("N"));
 	private readonly LocalChain _chain;
+	private readonly WalletManager _manager;
 	private readonly Wallet _wallet;
 	private readonly CoinJoinClient _client;
 	private PersistentConfig _config = new();
@@ -32,10 +34,10 @@ public class CoinJoinTests
 	public CoinJoinTests()
 	{
 		_chain = new LocalChain(_dataDir, Regtest);
-		var manager = new WalletManager(_dataDir);
+		_manager = new WalletManager(_dataDir);
 		var file = WalletKeys.Create("cj", new Mnemonic(Wordlist.English, WordCount.Twelve).DeriveExtKey("pw"), "pw", Regtest);
-		manager.Add(file);
-		_wallet = new Wallet(file, manager, _chain);
+		_manager.Add(file);
+		_wallet = new Wallet(file, _manager, _chain);
 		_wallet.Login("pw");
 		_client = new CoinJoinClient(_wallet, new LocalCoordinator(_chain, new FeeRateProvider(_dataDir, "StandIn")), () => _config);
 	}
@@ -97,6 +99,24 @@ public class CoinJoinTests
 		Assert.Single(_wallet.Coins, c => c.AnonymityScore == 1 && c.Coin.Outpoint == largest.Coin.Outpoint);
 		Assert.Single(_wallet.Coins, c => c.AnonymityScore == 1 && c.Amount == Money.Coins(0.1m));
 		Assert.DoesNotContain(_chain.GetTransaction(txId!)!.Transaction.Inputs, i => i.PrevOut == largest.Coin.Outpoint);
+	}
+
+	[Fact]
+	public void ACoinExcludedOnTheExcludedCoinsPageIsSavedAndToggledBackIn()
+	{
+		var coin = Fund(0.2m, 0.1m).MaxBy(c => c.Amount)!;
+		var page = new ExcludedCoinsViewModel(_wallet, _client);
+		page.CoinList.Coins.Single(c => c.Coin == coin).IsSelected = true;
+		page.NextCommand!.Execute(null);
+		Assert.Equal([coin.Coin.Outpoint.ToString()], _manager.Load("cj").CoinJoin.ExcludedCoins);
+		Assert.DoesNotContain(coin, _client.SelectCoins(new FeeRate(10m)));
+
+		page = new ExcludedCoinsViewModel(_wallet, _client);
+		Assert.True(page.HasSelection);
+		page.ToggleSelectionCommand.Execute(null);
+		page.NextCommand!.Execute(null);
+		Assert.Empty(_manager.Load("cj").CoinJoin.ExcludedCoins);
+		Assert.Contains(coin, _client.SelectCoins(new FeeRate(10m)));
 	}
 }
 

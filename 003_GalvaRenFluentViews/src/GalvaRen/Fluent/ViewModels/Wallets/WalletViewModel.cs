@@ -98,6 +98,7 @@ public class WalletViewModel : RoutableViewModel
 
 		Observable.Interval(TimeSpan.FromSeconds(3)).StartWith(0).ObserveOn(TaskPoolScheduler.Default).Subscribe(_ => model.Synchronize());
 		Actions.Add(new WalletActionViewModel("Coinjoin Payments", ReactiveCommand.Create(() => NavigateTo(new CoinJoinPaymentsViewModel(coinJoin), NavigationTarget.DialogScreen))));
+		Actions.Add(new WalletActionViewModel("Excluded Coins", ReactiveCommand.Create(() => NavigateTo(new ExcludedCoinsViewModel(wallet, coinJoin), NavigationTarget.DialogScreen))));
 	}
 
 	/// <summary>

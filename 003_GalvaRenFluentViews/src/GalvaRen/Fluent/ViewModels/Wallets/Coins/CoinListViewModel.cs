@@ -74,6 +74,7 @@ public class CoinItemViewModel : CoinControlItemViewModelBase
 		Labels = coin.Key.Labels;
 		IsPrivate = coin.AnonymityScore >= wallet.File.CoinJoin.AnonScoreTarget;
 		IsSemiPrivate = !IsPrivate && coin.AnonymityScore >= 2;
+		IsExcludedFromCoinJoin = wallet.File.CoinJoin.ExcludedCoins.Contains(coin.Coin.Outpoint.ToString());
 	}
 
 	public WalletCoin Coin { get; }
