@@ -10,6 +10,7 @@ using GalvaRen.Fluent.ViewModels.Wallets.Buy.Workflows;
 using GalvaRen.Stubs.Chain;
 using GalvaRen.Wallets;
 using NBitcoin;
+using static GalvaRen.Tests.TestWallets;
 
 namespace GalvaRen.Tests;
 
@@ -18,19 +19,7 @@ public class BuyTests
 	[AvaloniaFact]
 	public async Task AnOrderGoesThroughItsStepsIsPaidFromTheWalletAndSurvivesAReload()
 	{
-		var name = $"Buyer {Guid.NewGuid():N}";
-		Services.WalletManager.Add(WalletKeys.Create(name, new Mnemonic(Wordlist.English, WordCount.Twelve).DeriveExtKey("pw"), "pw", Services.Network));
-		var main = new MainViewModel();
-		main.NavBar.SelectedWallet = main.NavBar.Wallets.Single(w => w.Name == name);
-		var login = Assert.IsType<LoginViewModel>(main.MainScreen.CurrentPage);
-		login.Password = "pw";
-		login.NextCommand!.Execute(null);
-		for (var i = 0; i < 200 && main.MainScreen.CurrentPage is not WalletViewModel; i++)
-		{
-			await Task.Delay(20);
-			Dispatcher.UIThread.RunJobs();
-		}
-		var page = Assert.IsType<WalletViewModel>(main.MainScreen.CurrentPage);
+		var (main, page) = await OpenNewWalletAsync("Buyer");
 		var wallet = page.WalletModel!.Wallet;
 		var chain = (LocalChain)Services.Blockchain;
 		chain.Pay(wallet.GetAddress(wallet.GetNextKey(GalvaRen.Wallets.ScriptType.SegWit, isInternal: false)), Money.Coins(0.01m));

@@ -18,6 +18,7 @@ using GalvaRen.Stubs.Chain;
 using GalvaRen.Stubs.CoinJoin;
 using GalvaRen.Wallets;
 using NBitcoin;
+using static GalvaRen.Tests.TestWallets;
 
 namespace GalvaRen.Tests;
 
@@ -134,15 +135,7 @@ public class CoinJoinPageTests
 	[AvaloniaFact]
 	public async Task PlayRunsARoundWhoseCoinsShowAndAQueuedPaymentWaitsForTheNext()
 	{
-		var name = $"Coinjoin {Guid.NewGuid():N}";
-		Services.WalletManager.Add(WalletKeys.Create(name, new Mnemonic(Wordlist.English, WordCount.Twelve).DeriveExtKey("pw"), "pw", Services.Network));
-		var main = new MainViewModel();
-		main.NavBar.SelectedWallet = main.NavBar.Wallets.Single(w => w.Name == name);
-		var login = Assert.IsType<LoginViewModel>(main.MainScreen.CurrentPage);
-		login.Password = "pw";
-		login.NextCommand!.Execute(null);
-		await WaitAsync(() => main.MainScreen.CurrentPage is WalletViewModel);
-		var page = Assert.IsType<WalletViewModel>(main.MainScreen.CurrentPage);
+		var (main, page) = await OpenNewWalletAsync("Coinjoin");
 		var wallet = page.WalletModel!.Wallet;
 		var chain = (LocalChain)Services.Blockchain;
 		chain.Pay(wallet.GetAddress(wallet.GetNextKey(GalvaRen.Wallets.ScriptType.SegWit, isInternal: false)), Money.Coins(0.05m));

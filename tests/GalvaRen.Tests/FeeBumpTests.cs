@@ -11,6 +11,7 @@ using GalvaRen.Fluent.ViewModels.Wallets.Home.History.Features;
 using GalvaRen.Stubs.Chain;
 using GalvaRen.Wallets;
 using NBitcoin;
+using static GalvaRen.Tests.TestWallets;
 
 namespace GalvaRen.Tests;
 
@@ -114,15 +115,7 @@ public class FeeBumpTests
 	[AvaloniaFact]
 	public async Task HistoryRowShowsDetailsAndSpeedsUpAReceivedPayment()
 	{
-		var name = $"Speed {Guid.NewGuid():N}";
-		Services.WalletManager.Add(WalletKeys.Create(name, new Mnemonic(Wordlist.English, WordCount.Twelve).DeriveExtKey("pw"), "pw", Services.Network));
-		var main = new MainViewModel();
-		main.NavBar.SelectedWallet = main.NavBar.Wallets.Single(w => w.Name == name);
-		var login = Assert.IsType<LoginViewModel>(main.MainScreen.CurrentPage);
-		login.Password = "pw";
-		login.NextCommand!.Execute(null);
-		await WaitAsync(() => main.MainScreen.CurrentPage is WalletViewModel);
-		var page = Assert.IsType<WalletViewModel>(main.MainScreen.CurrentPage);
+		var (main, page) = await OpenNewWalletAsync("Speed");
 		var wallet = page.WalletModel!.Wallet;
 		var address = wallet.GetAddress(wallet.GetNextKey(GalvaRen.Wallets.ScriptType.SegWit, isInternal: false));
 		((LocalChain)Services.Blockchain).Pay(address, Money.Coins(0.01m), new FeeRate(1m));
@@ -147,14 +140,5 @@ public class FeeBumpTests
 		await WaitAsync(() => page.History.Items.Count == 2);
 		Assert.Contains(page.History.Items, i => i.Transaction.Type == TransactionType.CPFP);
 		Assert.Contains(page.History.Items, i => i.HasBeenSpedUp && i.Transaction.Type == TransactionType.IncomingTransaction);
-	}
-
-	private static async Task WaitAsync(Func<bool> condition)
-	{
-		for (var i = 0; i < 200 && !condition(); i++)
-		{
-			await Task.Delay(20);
-			Dispatcher.UIThread.RunJobs();
-		}
 	}
 }

@@ -14,6 +14,7 @@ using GalvaRen.Stubs.HardwareWallet;
 using GalvaRen.Stubs.Chain;
 using GalvaRen.Wallets;
 using NBitcoin;
+using static GalvaRen.Tests.TestWallets;
 
 namespace GalvaRen.Tests;
 
@@ -23,29 +24,12 @@ namespace GalvaRen.Tests;
 [Collection("Hardware wallet device")]
 public class ReceiveTests
 {
-	private static async Task WaitAsync(Func<bool> condition)
-	{
-		for (var i = 0; i < 200 && !condition(); i++)
-		{
-			await Task.Delay(20);
-			Dispatcher.UIThread.RunJobs();
-		}
-	}
-
 	private static string Log() => File.Exists(Logger.FilePath) ? File.ReadAllText(Logger.FilePath) : "";
 
 	[AvaloniaFact]
 	public async Task NewAddressesGetTheLabelsAndTheListEditsAndHidesThem()
 	{
-		var name = $"Receive {Guid.NewGuid():N}";
-		Services.WalletManager.Add(WalletKeys.Create(name, new Mnemonic(Wordlist.English, WordCount.Twelve).DeriveExtKey("pw"), "pw", Services.Network));
-		var main = new MainViewModel();
-		main.NavBar.SelectedWallet = main.NavBar.Wallets.Single(w => w.Name == name);
-		var login = Assert.IsType<LoginViewModel>(main.MainScreen.CurrentPage);
-		login.Password = "pw";
-		login.NextCommand!.Execute(null);
-		await WaitAsync(() => main.MainScreen.CurrentPage is WalletViewModel);
-		var page = Assert.IsType<WalletViewModel>(main.MainScreen.CurrentPage);
+		var (main, page) = await OpenNewWalletAsync("Receive");
 		var wallet = page.WalletModel!.Wallet;
 		var dialogs = NavigationState.Instance.DialogScreen;
 
@@ -82,7 +66,7 @@ public class ReceiveTests
 		edit.NextCommand!.Execute(null);
 		await WaitAsync(() => list.Addresses.Single(a => a.Address == first.Address).Labels.Contains("flat"));
 		Assert.Same(row, list.Addresses.Single(a => a.Address == first.Address));
-		Assert.Equal(["alice", "flat"], Services.WalletManager.Load(name).Keys.Single(k => k.Index == 0 && !k.IsInternal && k.ScriptType == firstKey.ScriptType).Labels);
+		Assert.Equal(["alice", "flat"], Services.WalletManager.Load(page.Name).Keys.Single(k => k.Index == 0 && !k.IsInternal && k.ScriptType == firstKey.ScriptType).Labels);
 
 		row.HideCommand.Execute(null);
 		Assert.IsType<ConfirmHideAddressViewModel>(NavigationState.Instance.CompactDialogScreen.CurrentPage).CancelCommand.Execute(null);
@@ -92,7 +76,7 @@ public class ReceiveTests
 		Assert.IsType<ConfirmHideAddressViewModel>(NavigationState.Instance.CompactDialogScreen.CurrentPage).NextCommand!.Execute(null);
 		await WaitAsync(() => list.Addresses.Count == 1);
 		Assert.Equal(second.Address, Assert.Single(list.Addresses).Address);
-		Assert.True(Services.WalletManager.Load(name).Keys.Single(k => k.Index == 0 && !k.IsInternal && k.ScriptType == firstKey.ScriptType).IsHidden);
+		Assert.True(Services.WalletManager.Load(page.Name).Keys.Single(k => k.Index == 0 && !k.IsInternal && k.ScriptType == firstKey.ScriptType).IsHidden);
 
 		((LocalChain)Services.Blockchain).Pay(BitcoinAddress.Create(second.Address, wallet.Network), Money.Coins(0.01m));
 		page.WalletModel.Synchronize();

@@ -11,20 +11,12 @@ using GalvaRen.Fluent.ViewModels.Wallets.Settings;
 using GalvaRen.Stubs.Chain;
 using GalvaRen.Wallets;
 using NBitcoin;
+using static GalvaRen.Tests.TestWallets;
 
 namespace GalvaRen.Tests;
 
 public class WalletSettingsTests
 {
-	private static async Task WaitAsync(Func<bool> condition)
-	{
-		for (var i = 0; i < 200 && !condition(); i++)
-		{
-			await Task.Delay(20);
-			Dispatcher.UIThread.RunJobs();
-		}
-	}
-
 	private static async Task<(MainViewModel Main, WalletViewModel Page, Mnemonic Words)> OpenWalletAsync()
 	{
 		var name = $"Wallet {Guid.NewGuid():N}";

@@ -8,20 +8,12 @@ using GalvaRen.Fluent.ViewModels.Wallets;
 using GalvaRen.Stubs.Chain;
 using GalvaRen.Wallets;
 using NBitcoin;
+using static GalvaRen.Tests.TestWallets;
 
 namespace GalvaRen.Tests;
 
 public class WalletTests
 {
-	private static async Task WaitAsync(Func<bool> condition)
-	{
-		for (var i = 0; i < 200 && !condition(); i++)
-		{
-			await Task.Delay(20);
-			Dispatcher.UIThread.RunJobs();
-		}
-	}
-
 	[AvaloniaFact]
 	public async Task LoginOpensTheWalletWhoseHistoryShowsItsPayments()
 	{
