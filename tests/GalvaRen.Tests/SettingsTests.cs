@@ -1,6 +1,7 @@
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.LogicalTree;
 using Avalonia.Styling;
 using GalvaRen.Fluent;
 using GalvaRen.Fluent.ViewModels;
@@ -72,6 +73,27 @@ public class SettingsTests
 		Assert.False(page.IsModified);
 		page.NextCommand!.Execute(null);
 		Assert.False(main.DialogScreen.IsDialogOpen);
+	}
+
+	[AvaloniaFact]
+	public void ResetClearsTheCoordinatorTabsErrors()
+	{
+		var main = new MainViewModel();
+		SettingsPageViewModel.Open(2);
+		var page = Assert.IsType<SettingsPageViewModel>(main.DialogScreen.CurrentPage);
+		var window = new Window { Content = page };
+		window.Show();
+		var box = window.GetLogicalDescendants().OfType<TextBox>().First(t => t.Name == "AbsoluteMinInputCountTextBox");
+		box.Text = "abc";
+		Assert.True(DataValidationErrors.GetHasErrors(box));
+
+		page.CancelCommand.Execute(null);
+		Assert.Equal(("21", false), (box.Text, DataValidationErrors.GetHasErrors(box)));
+		box.Text = "1";
+		Assert.True(DataValidationErrors.GetHasErrors(box));
+		box.Text = "22";
+		Assert.Equal((22, false), (Services.Config.AbsoluteMinInputCount, DataValidationErrors.GetHasErrors(box)));
+		Services.Config.ResetToDefaults();
 	}
 
 	[AvaloniaFact]

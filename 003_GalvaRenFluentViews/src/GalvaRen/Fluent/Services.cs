@@ -78,13 +78,14 @@ public static class Services
 	}
 
 	/// <summary>
-	/// Starts the chain's blocks and the refresh of the exchange rate.
+	/// Starts the chain's blocks and the refresh of the backend's status and the exchange rate.
 	/// </summary>
 	public static void StartBackend()
 	{
 		((LocalChain)Blockchain).Start();
 		var rates = new ExchangeRateProvider(DataDir, Config.ExchangeRateProvider);
 		Observable.Interval(TimeSpan.FromSeconds(30)).StartWith(0)
+			.Do(_ => ReadBackendStatus())
 			.Where(_ => Config.ExchangeRateProvider != "None")
 			.Select(_ => rates.GetUsdPerBtc())
 			.ObserveOn(ReactiveUI.RxApp.MainThreadScheduler)
@@ -93,4 +94,18 @@ public static class Services
 
 	public static string? GetArgument(string[] args, string name) =>
 		args.Where(a => a.StartsWith($"--{name}=", StringComparison.Ordinal)).Select(a => a[(name.Length + 3)..]).LastOrDefault();
+
+	private static void ReadBackendStatus()
+	{
+		try
+		{
+			_ = Blockchain.TipHeight;
+			BackendStatus.OnNext(true);
+		}
+		catch (Exception ex)
+		{
+			Logger.LogWarning($"Reading the Bitcoin backend failed: {ex.Message}");
+			BackendStatus.OnNext(false);
+		}
+	}
 }

@@ -1,9 +1,9 @@
-using System.Diagnostics;
 using System.Windows.Input;
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using GalvaRen.Fluent.Helpers;
 using GalvaRen.Fluent.ViewModels;
+using GalvaRen.Fluent.ViewModels.HelpAndSupport;
 using GalvaRen.Models;
 using ReactiveUI;
 
@@ -22,7 +22,7 @@ public class CrashReportWindowViewModel : ViewModelBase
 				await clipboard.SetTextAsync(Trace);
 			}
 		});
-		OpenGitHubRepoCommand = ReactiveCommand.Create(() => Process.Start(new ProcessStartInfo(Link) { UseShellExecute = true }));
+		OpenGitHubRepoCommand = ReactiveCommand.Create(() => LinkViewModel.OpenBrowser(Link));
 		NextCommand = ReactiveCommand.Create(Close);
 		CancelCommand = ReactiveCommand.Create(() =>
 		{

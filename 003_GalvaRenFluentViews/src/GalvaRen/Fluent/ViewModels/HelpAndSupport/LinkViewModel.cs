@@ -36,7 +36,7 @@ public class LinkViewModel : ViewModelBase
 
 	public ICommand CopyLinkCommand { get; }
 
-	private static void OpenBrowser(string link)
+	public static void OpenBrowser(string link)
 	{
 		try
 		{

@@ -54,12 +54,12 @@ public class CoordinatorTabSettingsViewModel : SettingsTabViewModelBase
 	private void Edit(ref string field, string value, string? error, Action save, [CallerMemberName] string name = "")
 	{
 		field = value;
-		this.RaisePropertyChanged(name);
 		if (error is null)
 		{
 			save();
 		}
 
 		SetError(name, error);
+		this.RaisePropertyChanged(name);
 	}
 }
