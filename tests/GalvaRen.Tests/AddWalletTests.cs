@@ -86,7 +86,7 @@ public class AddWalletTests
 	}
 
 	[AvaloniaFact]
-	public async Task MultiShareOptionsMakeSharesThatCombineToTheSecret()
+	public async Task MultiShareOptionsMakeSharesThatCombineWithThePassphraseToTheSeed()
 	{
 		var options = new WalletCreationOptions { WalletName = "Shares" };
 		var page = new NewWalletMultiShareOptionsViewModel(options) { Shares = 2, Threshold = 3 };
@@ -98,10 +98,12 @@ public class AddWalletTests
 		var share = await NextAsync<MultiShareViewModel>(page, NavigationState.Instance.DialogScreen);
 
 		Assert.Equal(3, share.TotalShares);
+		var masterKey = options.GetMasterKey("P").ToString(Network.Main);
+		Assert.NotEqual(masterKey, options.GetMasterKey("Q").ToString(Network.Main));
 		foreach (var pair in new[] { (0, 1), (0, 2), (1, 2) })
 		{
-			var combined = Slip39.Combine([string.Join(' ', options.Shares[pair.Item1]), string.Join(' ', options.Shares[pair.Item2])]);
-			Assert.Equal(options.MasterSecret, combined);
+			var combined = Slip39.Combine([string.Join(' ', options.Shares[pair.Item1]), string.Join(' ', options.Shares[pair.Item2])], "P");
+			Assert.Equal(masterKey, ExtKey.CreateFromSeed(combined).ToString(Network.Main));
 		}
 	}
 }

@@ -106,12 +106,12 @@ public class RecoverWalletTests
 	}
 
 	[AvaloniaFact]
-	public async Task TwoOfThreeSharesGiveTheOriginalKeysAndInvalidSharesAreRefused()
+	public async Task TwoOfThreeSharesGiveTheOriginalKeysWithTheirPassphraseAndInvalidSharesAreRefused()
 	{
 		AddedWalletPageViewModel.Delay = TimeSpan.Zero;
 		var secret = new byte[16];
 		Random.Shared.NextBytes(secret);
-		var shares = Slip39.Generate(secret, 2, 3);
+		var shares = Slip39.Generate(secret, 2, 3, "pass");
 		var original = WalletKeys.Create("Original", ExtKey.CreateFromSeed(secret), "pass", Network.Main);
 		var main = new MainViewModel();
 		var name = $"Shares {Guid.NewGuid():N}";

@@ -88,7 +88,8 @@ public class RecoverMultiShareWalletViewModel : RoutableViewModel
 		try
 		{
 			var groups = CompleteGroups.Take(_shares[0].Share.GroupThreshold);
-			options.MasterSecret = Slip39.Combine(groups.SelectMany(g => g.Select(s => s.Mnemonic)));
+			options.SecretShares = groups.SelectMany(g => g.Select(s => s.Mnemonic)).ToList();
+			Slip39.Combine(options.SecretShares); // checks the shares before the passphrase is asked
 		}
 		catch (Slip39Exception e)
 		{

@@ -1,3 +1,4 @@
+using GalvaRen.Crypto;
 using GalvaRen.Fluent.ViewModels.AddWallet.Create;
 using GalvaRen.Fluent.ViewModels.Dialogs;
 using GalvaRen.Fluent.ViewModels.Dialogs.Base;
@@ -16,7 +17,10 @@ public class WalletCreationOptions
 
 	public Mnemonic? Mnemonic { get; set; }
 
-	public byte[]? MasterSecret { get; set; }
+	/// <summary>
+	/// A threshold of a multi-share backup's shares: with the passphrase they give the master secret.
+	/// </summary>
+	public IReadOnlyList<string> SecretShares { get; set; } = [];
 
 	public IReadOnlyList<string[]> Shares { get; set; } = [];
 
@@ -33,7 +37,7 @@ public class WalletCreationOptions
 	public string[] BackupWords => Mnemonic?.Words ?? Shares[0];
 
 	public ExtKey GetMasterKey(string password) =>
-		Mnemonic is not null ? Mnemonic.DeriveExtKey(password) : ExtKey.CreateFromSeed(MasterSecret!);
+		Mnemonic is not null ? Mnemonic.DeriveExtKey(password) : ExtKey.CreateFromSeed(Slip39.Combine(SecretShares, password));
 
 	/// <summary>
 	/// Asks for the password, makes the wallet file and shows the success page, from the given page.

@@ -20,8 +20,9 @@ public class NewWalletMultiShareOptionsViewModel : RoutableViewModel
 		{
 			if (Validate() is null)
 			{
-				options.MasterSecret = RandomNumberGenerator.GetBytes(16);
-				options.Shares = Slip39.Generate(options.MasterSecret, (byte)Threshold, (byte)Shares).Select(share => share.Split(' ')).ToList();
+				var shares = Slip39.Generate(RandomNumberGenerator.GetBytes(16), (byte)Threshold, (byte)Shares);
+				options.Shares = shares.Select(share => share.Split(' ')).ToList();
+				options.SecretShares = shares[..Threshold];
 				Navigate().To(new MultiShareViewModel(options, 1));
 			}
 		});
