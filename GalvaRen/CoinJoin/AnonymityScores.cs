@@ -6,15 +6,17 @@ namespace GalvaRen.CoinJoin;
 /// How many others each of the wallet's outputs could belong to: an output of a transaction that
 /// also spends others' coins gains one for each of their outputs of the same amount, on top of the
 /// lowest score of the wallet's inputs; outputs of transactions paying the wallet from outside have 1.
+/// Known scores of inputs that aren't the wallet's (another wallet's coins in a coinjoin paying this
+/// one) count as the wallet's.
 /// </summary>
 public static class AnonymityScores
 {
 	/// <summary>
 	/// The transactions must come in chain order (a transaction after those it spends).
 	/// </summary>
-	public static Dictionary<OutPoint, double> Compute(IEnumerable<Transaction> transactions, Func<Script, bool> isOwn)
+	public static Dictionary<OutPoint, double> Compute(IEnumerable<Transaction> transactions, Func<Script, bool> isOwn, IReadOnlyDictionary<OutPoint, double> knownScores)
 	{
-		var scores = new Dictionary<OutPoint, double>();
+		var scores = knownScores.ToDictionary();
 		foreach (var tx in transactions)
 		{
 			var inputScores = tx.Inputs.Select(i => scores.TryGetValue(i.PrevOut, out var s) ? s : (double?)null).OfType<double>().ToList();

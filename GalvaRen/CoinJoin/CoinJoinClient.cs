@@ -43,6 +43,7 @@ public class CoinJoinClient
 {
 	public const int MaxInputsPerRound = 10;
 	public const int MaxPaymentsPerRound = 4;
+	public const string CoinJoinKind = "Coinjoin";
 
 	private readonly object _lock = new();
 	private readonly ICoordinator _coordinator;
@@ -358,6 +359,12 @@ public class CoinJoinClient
 		Wallet.Synchronize();
 		if (OutputWallet != Wallet)
 		{
+			OutputWallet.File.TransactionKinds[txId.ToString()] = CoinJoinKind;
+			foreach (var coin in coins)
+			{
+				OutputWallet.File.CoinJoinInputScores[coin.Coin.Outpoint.ToString()] = coin.AnonymityScore;
+			}
+
 			OutputWallet.Synchronize();
 		}
 

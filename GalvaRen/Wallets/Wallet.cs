@@ -201,7 +201,7 @@ public class Wallet
 	{
 		var byId = chainTransactions.ToDictionary(t => t.Transaction.GetHash());
 		var spent = chainTransactions.SelectMany(t => t.Transaction.Inputs.Select(i => i.PrevOut)).ToHashSet();
-		var scores = AnonymityScores.Compute(chainTransactions.Select(t => t.Transaction), scripts.ContainsKey);
+		var scores = AnonymityScores.Compute(chainTransactions.Select(t => t.Transaction), scripts.ContainsKey, File.CoinJoinInputScores.ToDictionary(e => OutPoint.Parse(e.Key), e => e.Value));
 		var outputs = chainTransactions
 			.SelectMany(t => t.Transaction.Outputs.AsIndexedOutputs().Where(o => scripts.ContainsKey(o.TxOut.ScriptPubKey)).Select(o => (Tx: t, Output: o)))
 			.Select(x => new WalletCoin(new Coin(x.Output), scripts[x.Output.TxOut.ScriptPubKey], x.Tx.Height, spent.Contains(new OutPoint(x.Tx.Transaction, x.Output.N))) { AnonymityScore = scores[new OutPoint(x.Tx.Transaction, x.Output.N)] })

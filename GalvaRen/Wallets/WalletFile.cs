@@ -33,9 +33,15 @@ public class WalletFile : ConfigFile
 	public Dictionary<string, List<string>> TransactionLabels { get; set; } = [];
 
 	/// <summary>
-	/// What a transaction the wallet made was for, where its outputs don't tell (Cancellation, CPFP).
+	/// What a transaction the wallet made was for, where its outputs don't tell (Cancellation, CPFP, or
+	/// Coinjoin for one that another wallet joined to pay this one).
 	/// </summary>
 	public Dictionary<string, string> TransactionKinds { get; set; } = [];
+
+	/// <summary>
+	/// The anonymity scores of another wallet's coins that joined a coinjoin paying this wallet, by outpoint.
+	/// </summary>
+	public Dictionary<string, double> CoinJoinInputScores { get; set; } = [];
 
 	public ScriptType PreferredScriptType { get; set; } = ScriptType.SegWit;
 

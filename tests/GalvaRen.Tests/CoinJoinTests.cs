@@ -1,3 +1,4 @@
+using System.Reactive.Linq;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
@@ -74,6 +75,28 @@ public class CoinJoinTests
 		Assert.All(_wallet.Coins, c => Assert.Equal(txId, c.Coin.Outpoint.Hash));
 		var fee = Money.Coins(0.14m) - _wallet.Balance;
 		Assert.InRange(fee.Satoshi, 1, 20_000);
+	}
+
+	[Fact]
+	public void CoinsPaidToTheOutputWalletScoreAsInTheJoiningWalletAndShowAsACoinjoin()
+	{
+		Fund(0.1m, 0.05m);
+		var file = WalletKeys.Create("saver", new Mnemonic(Wordlist.English, WordCount.Twelve).DeriveExtKey("pw"), "pw", Regtest);
+		_manager.Add(file);
+		var saver = new Wallet(file, _manager, _chain);
+		_client.OutputWallet = saver;
+
+		var txId = _client.RunRound()!;
+
+		var own = _wallet.GetKeys().Select(_wallet.GetScript).Concat(saver.GetKeys().Select(saver.GetScript)).ToHashSet();
+		var kept = AnonymityScores.Compute(_wallet.Transactions.OrderBy(t => t.Height ?? int.MaxValue).Select(t => t.Transaction), own.Contains, new Dictionary<OutPoint, double>());
+		var reopened = new Wallet(_manager.Load("saver"), _manager, _chain);
+		var model = new WalletModel(reopened);
+		reopened.Synchronize();
+		Assert.NotEmpty(reopened.Coins);
+		Assert.All(reopened.Coins, c => Assert.Equal(kept[c.Coin.Outpoint], c.AnonymityScore));
+		Assert.All(reopened.Coins, c => Assert.True(c.AnonymityScore > 1));
+		Assert.Equal(TransactionType.Coinjoin, model.Transactions.FirstAsync().Wait().Single(t => t.Id == txId.ToString()).Type);
 	}
 
 	[Fact]
