@@ -17,13 +17,19 @@ namespace GalvaRen.Fluent.ViewModels.Wallets.Receive;
 /// </summary>
 public class ReceiveAddressViewModel : RoutableViewModel
 {
+	/// <summary>
+	/// The groups of four of a SegWit address: as many as a line of the dialog shows.
+	/// </summary>
+	private const int MaxAddressGroups = 11;
+
 	public ReceiveAddressViewModel(Wallet wallet, AddressKey key)
 	{
 		Title = "Address Awaiting Payment";
 		EnableBack = true;
 		EnableCancel = true;
 		Address = wallet.GetAddress(key).ToString();
-		FormattedAddress = string.Join(" ", Address.Chunk(4).Select(c => new string(c)));
+		var groups = Address.Chunk(4).Select(c => new string(c)).ToArray();
+		FormattedAddress = string.Join(" ", groups.Length > MaxAddressGroups ? [.. groups[..5], "…", .. groups[^5..]] : groups);
 		Labels = key.Labels;
 		IsAutoCopyEnabled = Services.Config.AutoCopy;
 		QrCode = Observable.Start(() => CreateMatrix(Address), RxApp.TaskpoolScheduler).ObserveOn(RxApp.MainThreadScheduler);
@@ -36,7 +42,8 @@ public class ReceiveAddressViewModel : RoutableViewModel
 	public string Address { get; }
 
 	/// <summary>
-	/// The address in groups of four characters, easier to compare; the tooltip shows it whole.
+	/// The address in groups of four characters, easier to compare, with an ellipsis for the middle groups
+	/// of a longer address (Taproot); the tooltip shows it whole.
 	/// </summary>
 	public string FormattedAddress { get; }
 
