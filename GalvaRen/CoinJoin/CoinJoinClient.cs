@@ -320,6 +320,7 @@ public class CoinJoinClient
 			}
 		}
 
+		var paymentCount = outputs.Count;
 		var scriptType = OutputWallet.File.PreferredScriptType;
 		var sample = OutputWallet.GetScript(OutputWallet.GetNextKey(scriptType, isInternal: true));
 		foreach (var value in Denominations.Decompose(available, feeRate, Denominations.OutputVirtualSize(sample), null, out _))
@@ -356,7 +357,6 @@ public class CoinJoinClient
 		}
 
 		LastTransactionId = txId;
-		Wallet.Synchronize();
 		if (OutputWallet != Wallet)
 		{
 			OutputWallet.File.TransactionKinds[txId.ToString()] = CoinJoinKind;
@@ -365,8 +365,12 @@ public class CoinJoinClient
 				OutputWallet.File.CoinJoinInputScores[coin.Coin.Outpoint.ToString()] = coin.AnonymityScore;
 			}
 
+			var cost = coins.Select(c => c.Amount).Sum() - outputs.Skip(paymentCount).Select(o => o.Value).Sum();
+			Wallet.File.CoinJoinCosts[txId.ToString()] = OutputWallet.File.CoinJoinCosts[txId.ToString()] = cost.Satoshi;
 			OutputWallet.Synchronize();
 		}
+
+		Wallet.Synchronize();
 
 		SetStatus($"Coinjoin {txId.ToString()[..8]}… broadcast");
 		return txId;

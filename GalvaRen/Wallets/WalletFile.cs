@@ -43,6 +43,11 @@ public class WalletFile : ConfigFile
 	/// </summary>
 	public Dictionary<string, double> CoinJoinInputScores { get; set; } = [];
 
+	/// <summary>
+	/// What a coinjoin that paid another wallet cost the joining coins, in satoshis, by transaction id (kept in both wallets).
+	/// </summary>
+	public Dictionary<string, long> CoinJoinCosts { get; set; } = [];
+
 	public ScriptType PreferredScriptType { get; set; } = ScriptType.SegWit;
 
 	/// <summary>

@@ -78,9 +78,9 @@ public class CoinJoinTests
 	}
 
 	[Fact]
-	public void CoinsPaidToTheOutputWalletScoreAsInTheJoiningWalletAndShowAsACoinjoin()
+	public void CoinsPaidToTheOutputWalletScoreAsInTheJoiningWalletAndShowAsACoinjoinWithTheJoiningCoinsCost()
 	{
-		Fund(0.1m, 0.05m);
+		var joining = Fund(0.1m, 0.05m).Select(c => c.Amount).Sum();
 		var file = WalletKeys.Create("saver", new Mnemonic(Wordlist.English, WordCount.Twelve).DeriveExtKey("pw"), "pw", Regtest);
 		_manager.Add(file);
 		var saver = new Wallet(file, _manager, _chain);
@@ -96,7 +96,19 @@ public class CoinJoinTests
 		Assert.NotEmpty(reopened.Coins);
 		Assert.All(reopened.Coins, c => Assert.Equal(kept[c.Coin.Outpoint], c.AnonymityScore));
 		Assert.All(reopened.Coins, c => Assert.True(c.AnonymityScore > 1));
+		var received = reopened.Coins.Select(c => c.Amount).Sum();
 		Assert.Equal(TransactionType.Coinjoin, model.Transactions.FirstAsync().Wait().Single(t => t.Id == txId.ToString()).Type);
+
+		_chain.Mine();
+		foreach (var wallet in new[] { reopened, new Wallet(_manager.Load("cj"), _manager, _chain) })
+		{
+			var walletModel = new WalletModel(wallet);
+			wallet.Synchronize();
+			var details = new CoinJoinsDetailsViewModel(walletModel, walletModel.Transactions.FirstAsync().Wait().Single(t => t.Id == txId.ToString()));
+			Assert.Equal(joining - received, details.CoinJoinFeeAmount.Btc);
+		}
+
+		Assert.InRange((joining - received).Satoshi, 1, 20_000);
 	}
 
 	[Fact]
@@ -195,5 +207,31 @@ public class CoinJoinPageTests
 		page.CoinJoinStateViewModel.StopCommand.Execute(null);
 		await WaitAsync(() => !page.CoinJoinStateViewModel.IsRunning);
 		Assert.Equal(("Coinjoin is stopped", false), (page.CoinJoinStateViewModel.StatusText, page.CoinJoinStateViewModel.IsRunning));
+	}
+
+	[AvaloniaFact]
+	public async Task TurningAutoStartOffDropsTheWaitingStartOnStartsItAgainAndAPlayedRoundIsLeft()
+	{
+		var (_, page) = await OpenNewWalletAsync("Auto");
+		var client = Services.CoinJoinManager.GetClient(page.WalletModel!.Wallet);
+		var state = page.CoinJoinStateViewModel;
+		var settings = new WalletCoinJoinSettingsViewModel(page.WalletModel);
+		await WaitAsync(() => client.IsAutoWaiting);
+
+		settings.AutoCoinJoin = false;
+		settings.SetAutoCoinJoinCommand.Execute(null);
+		await WaitAsync(() => state.StatusText == "Coinjoin is stopped");
+		Assert.Equal((CoinJoinStatus.Stopped, false, "Coinjoin is stopped"), (client.Status, client.IsAutoWaiting, state.StatusText));
+
+		settings.AutoCoinJoin = true;
+		settings.SetAutoCoinJoinCommand.Execute(null);
+		await WaitAsync(() => client.IsAutoWaiting);
+		Assert.Equal((CoinJoinStatus.Waiting, "Coinjoin will start shortly"), (client.Status, state.StatusText));
+
+		state.PlayCommand.Execute(null);
+		settings.AutoCoinJoin = false;
+		settings.SetAutoCoinJoinCommand.Execute(null);
+		Assert.True(client.IsActive);
+		client.Stop();
 	}
 }

@@ -40,7 +40,7 @@ public class WalletCoinJoinSettingsViewModel : ViewModelBase
 		SelectDefaultProfileCommand = ReactiveCommand.Create(() => SelectProfile(new SpeedyCoinJoinProfileViewModel()));
 		SelectEconomicProfileCommand = ReactiveCommand.Create(() => SelectProfile(new EconomicCoinJoinProfileViewModel()));
 		SetRedCoinIsolationCommand = ReactiveCommand.Create(() => Save());
-		SetAutoCoinJoinCommand = ReactiveCommand.Create(() => Save());
+		SetAutoCoinJoinCommand = ReactiveCommand.Create(SetAutoCoinJoin);
 	}
 
 	public ICommand SelectPrivacyProfileCommand { get; }
@@ -144,6 +144,23 @@ public class WalletCoinJoinSettingsViewModel : ViewModelBase
 		_settings.FeeRateMedianTimeFrameHours = profile.FeeRateMedianTimeFrameHours;
 		RedCoinIsolation = profile.RedCoinIsolation;
 		AnonScoreTarget = profile.AnonScoreTarget.ToString(CultureInfo.InvariantCulture);
+		Save();
+	}
+
+	/// <summary>
+	/// Off drops a start that waits to come by itself; on starts that wait while coinjoin is stopped.
+	/// </summary>
+	private void SetAutoCoinJoin()
+	{
+		if (!AutoCoinJoin && _client.IsAutoWaiting)
+		{
+			_client.Stop();
+		}
+		else if (AutoCoinJoin && _client.Status == CoinJoinStatus.Stopped)
+		{
+			_client.Start(Services.CoinJoinManager.AutoStartDelay);
+		}
+
 		Save();
 	}
 

@@ -24,7 +24,7 @@ public class CoinJoinsDetailsViewModel : RoutableViewModel
 		Status = transaction.IsConfirmed ? $"Confirmed ({transaction.Confirmations} confirmation{(transaction.Confirmations == 1 ? "" : "s")})" : "Pending";
 		InputList = CoinjoinCoinListViewModel.ForInputs(wallet, tx);
 		OutputList = CoinjoinCoinListViewModel.ForOutputs(wallet, tx);
-		CoinJoinFeeAmount = new Amount(-transaction.Amount);
+		CoinJoinFeeAmount = new Amount(wallet.File.CoinJoinCosts.TryGetValue(model.Id, out var cost) ? Money.Satoshis(cost) : -transaction.Amount);
 
 		if (!transaction.IsConfirmed && InputList.Coins.All(c => c.Amount > Money.Zero))
 		{
@@ -47,7 +47,7 @@ public class CoinJoinsDetailsViewModel : RoutableViewModel
 	public CoinjoinCoinListViewModel OutputList { get; }
 
 	/// <summary>
-	/// What the coinjoin took from the wallet's balance: its share of the mining fee and the payments made in it.
+	/// What the coinjoin cost the coins that joined: their share of the mining fee and the payments made in it.
 	/// </summary>
 	public Amount CoinJoinFeeAmount { get; }
 
