@@ -374,14 +374,15 @@ public static class Num
         return fl.IsEven ? fl : fl + 1;
     }
     /// <summary>
-    /// The double estimate can be off for values beyond 2^53, so the two loops correct it to the
-    /// exact floor square root.
+    /// A double estimate is off by far more than unit steps can close beyond 2^53, and infinite
+    /// past the double range, so Newton steps descend from a power of two at or above the root to
+    /// the exact floor square root.
     /// </summary>
     private static BigInteger ISqrt(BigInteger n)
     {
         if (n < 2) return n;
-        var x = (BigInteger)Math.Sqrt((double)n);
-        while (x * x > n) x--;
+        var x = BigInteger.One << (int)((n.GetBitLength() + 1) / 2);
+        while (x * x > n) x = (x + n / x) / 2;
         while ((x + 1) * (x + 1) <= n) x++;
         return x;
     }

@@ -109,11 +109,12 @@ public static class Parse
                                  out Value value, out int newPos)
     {
         // Token end offsets are relative to the substring starting at pos, so newPos adds pos
-        // back; an empty token list means only whitespace or comments remain and reports Eof.
+        // back; a token list that is empty once datum comments are skipped means only whitespace
+        // or comments remain and reports Eof.
         var tokensWithEnds = Tokenizer.TokenizeWithEnds(content[pos..]).ToArray();
-        if (tokensWithEnds.Length == 0) { value = Eof.Instance; newPos = content.Length; return false; }
-
         var tokens = tokensWithEnds.Select(p => p.Item1).ToArray();
+        if (SkipComments(tokens) is ({ Length: 0 }, null)) { value = Eof.Instance; newPos = content.Length; return false; }
+
         if (OneExpression(tokens) is not Success<Value>(var v, var rest))
             throw new SchemeException("read: malformed datum");
 

@@ -33,18 +33,33 @@ public class InterpreterTests
                 (string-set! s 1 #\b)
                 (write s) (newline)
                 (display (/ 1 3)) (newline)
-                (with-output-to-file "{{path.Replace("\\", "\\\\")}}" (lambda () (write '(1 "two" #\3 4/5))))
+                (with-output-to-file "{{path.Replace("\\", "\\\\")}}" (lambda () (write '(1 "two" #\3 4/5)) (display " 6 #;7")))
                 (define p (open-input-file "{{path.Replace("\\", "\\\\")}}"))
-                (list (read p) (eof-object? (read p)))
+                (list (read p) (read p) (eof-object? (read p)))
                 """);
 
             Assert.Equal("100000\n3\n(7 5)\n\"aba\"\n1/3\n", output);
-            Assert.Equal("""((1 "two" #\3 4/5) #t)""", Printer.Print(result));
+            Assert.Equal("""((1 "two" #\3 4/5) 6 #t)""", Printer.Print(result));
         }
         finally
         {
             File.Delete(path);
         }
+    }
+
+    /// <summary>
+    /// The square roots of integers far past the double range's precision, and past the range
+    /// itself, are exact and come back at once.
+    /// </summary>
+    [Fact]
+    public async Task Exact_square_root_of_a_large_integer_is_exact_and_prompt()
+    {
+        var env = Builtins.Global(IoCapabilities.Sandboxed);
+        var result = await Task.Run(() => Interpreter.RunOnEvalStack(() => Interpreter.Run(
+            "(list (sqrt (expt 10 60)) (exact? (sqrt (expt 10 400))) (sqrt (+ (expt 10 60) 1)))", env)))
+            .WaitAsync(TimeSpan.FromSeconds(10));
+
+        Assert.Equal("(1000000000000000000000000000000 #t 1E+30)", Printer.Print(result));
     }
 
     [Theory]
