@@ -30,7 +30,7 @@ namespace CompiledAvaloniaXaml
                 contentControl.DataTemplates.Add(CreateTemplate(typeof(IToolDock), DockToolChromeBuilder.Build, serviceProvider));
                 contentControl.DataTemplates.Add(CreateTemplate(typeof(IProportionalDock), ItemsControlBuilder.Build, serviceProvider));
                 contentControl.DataTemplates.Add(CreateTemplate(typeof(IPinDock), DockPanelBuilder.Build, serviceProvider));
-                contentControl.DataTemplates.Add(CreateTemplate(typeof(IRootDock), DockControlBuilder.Build, serviceProvider));
+                contentControl.DataTemplates.Add(CreateTemplate(typeof(IRootDock), RootDockBuilder.Build, serviceProvider));
 
                 contentControl.EndInit();
                 return contentControl;

@@ -23,14 +23,14 @@ namespace CompiledAvaloniaXaml
     {
         private partial class DockControlBuilders
         {
-            internal class DockControlBuilder
+            internal class RootDockBuilder
             {
                 /// <summary>
                 /// Builds a fresh DockPanel tree on every call. Callers never share instances.
                 /// </summary>
-                static public object Build(IServiceProvider _)
+                static public object Build(IServiceProvider serviceProvider)
                 {
-                    var __context = new XamlIlContext.Context<Avalonia.Styling.Styles>(_, 
+                    var context = new XamlIlContext.Context<Avalonia.Styling.Styles>(serviceProvider, 
                         new object[]
                         {
                             DockXmlNamespaceProvider.Singleton
@@ -38,112 +38,107 @@ namespace CompiledAvaloniaXaml
                     {
                         // Without a service provider, or one lacking a root object, RootObject
                         // stays unset and the tree is still built and returned.
-                        var rootObjectProvider = (Avalonia.Markup.Xaml.IRootObjectProvider)_?.GetService(typeof(Avalonia.Markup.Xaml.IRootObjectProvider));
+                        var rootObjectProvider = (Avalonia.Markup.Xaml.IRootObjectProvider)serviceProvider?.GetService(typeof(Avalonia.Markup.Xaml.IRootObjectProvider));
                         if (rootObjectProvider != null)
-                            __context.RootObject = (Avalonia.Styling.Styles)rootObjectProvider.RootObject;
+                            context.RootObject = (Avalonia.Styling.Styles)rootObjectProvider.RootObject;
                     }
-                    __context.IntermediateRoot = new Avalonia.Controls.DockPanel();
-                    var __inner0 = (Avalonia.Controls.DockPanel)__context.IntermediateRoot;
+                    context.IntermediateRoot = new Avalonia.Controls.DockPanel();
+                    var dropRoot = (Avalonia.Controls.DockPanel)context.IntermediateRoot;
                     // BeginInit and EndInit bracket all child setup and must stay paired. Each
                     // child is added and bound inside its own init block before the root's
                     // EndInit.
-                    __inner0.BeginInit();
+                    dropRoot.BeginInit();
                     // The parent stack must be popped once for every push, so that nested
                     // providers see the correct parent.
-                    __context.PushParent(__inner0);
+                    context.PushParent(dropRoot);
                     // The name is registered in the name scope so other code can look the root up
                     // as "DropRoot". Renaming it here without the lookups breaks them.
-                    __inner0.Name = "DropRoot";
-                    __context.AvaloniaNameScope.Register("DropRoot", __inner0);
+                    dropRoot.Name = "DropRoot";
+                    context.AvaloniaNameScope.Register("DropRoot", dropRoot);
                     // The root is explicitly marked as not a drop area.
-                    Dock.Avalonia.DockProperties.SetIsDropArea(__inner0, false);
-                    ((Avalonia.Controls.Panel)__inner0).Background = (Avalonia.Media.IBrush)new Avalonia.Media.BrushConverter().ConvertFrom(__context, CultureInfo.InvariantCulture, "Transparent");
+                    Dock.Avalonia.DockProperties.SetIsDropArea(dropRoot, false);
+                    dropRoot.Background = (Avalonia.Media.IBrush)new Avalonia.Media.BrushConverter().ConvertFrom(context, CultureInfo.InvariantCulture, "Transparent");
                     // Children are docked in the order they are added. Top and Bottom come first,
                     // so they span the full width, and Left and Right fit between them. Reordering
                     // these blocks changes which edge slots take the corners.
-                    var __1 = new Avalonia.Controls.ContentControl();
-                    __1.BeginInit();
-                    __inner0.Children.Add(__1);
-                        var __inner1 = __1;
-                        __context.PushParent(__inner1);
+                    var top = new Avalonia.Controls.ContentControl();
+                    top.BeginInit();
+                    dropRoot.Children.Add(top);
+                        context.PushParent(top);
                             // The target property is set only while the binding is provided, so
                             // the extension knows which property it feeds. It is cleared
                             // afterwards so the next value is not resolved against a stale target.
-                            __context.ProvideTargetProperty = global::Avalonia.Controls.ContentControl.ContentProperty;
+                            context.ProvideTargetProperty = global::Avalonia.Controls.ContentControl.ContentProperty;
                             // These bindings resolve against the DataContext, which must expose
                             // Top, Bottom, Left, Right, VisibleDockables and ActiveDockable. A
                             // missing property leaves that slot or list empty rather than throwing
                             // here.
-                            var __binding1 = new BindingExtension("Top").ProvideValue(__context);
-                            __context.ProvideTargetProperty = null;
-                            __inner1.Bind(global::Avalonia.Controls.ContentControl.ContentProperty, __binding1);
-                            global::Avalonia.Controls.DockPanel.SetDock(__inner1, global::Avalonia.Controls.Dock.Top);
-                        __context.PopParent();
-                    __1.EndInit();
-                    var __2 = new Avalonia.Controls.ContentControl();
-                    __2.BeginInit();
-                    __inner0.Children.Add(__2);
-                        var __inner2 = __2;
-                        __context.PushParent(__inner2);
-                            __context.ProvideTargetProperty = global::Avalonia.Controls.ContentControl.ContentProperty;
-                            var __binding2 = new BindingExtension("Bottom").ProvideValue(__context);
-                            __context.ProvideTargetProperty = null;
-                            __inner2.Bind(global::Avalonia.Controls.ContentControl.ContentProperty, __binding2);
-                            global::Avalonia.Controls.DockPanel.SetDock(__inner2, global::Avalonia.Controls.Dock.Bottom);
-                        __context.PopParent();
-                    __2.EndInit();
-                    var __3 = new Avalonia.Controls.ContentControl();
-                    __3.BeginInit();
-                    __inner0.Children.Add(__3);
-                        var __inner3 = __3;
-                        __context.PushParent(__inner3);
-                            __context.ProvideTargetProperty = global::Avalonia.Controls.ContentControl.ContentProperty;
-                            var __binding3 = new BindingExtension("Left").ProvideValue(__context);
-                            __context.ProvideTargetProperty = null;
-                            __inner3.Bind(global::Avalonia.Controls.ContentControl.ContentProperty, __binding3);
-                            global::Avalonia.Controls.DockPanel.SetDock(__inner3, global::Avalonia.Controls.Dock.Left);
-                        __context.PopParent();
-                    __3.EndInit();
-                    var __4 = new Avalonia.Controls.ContentControl();
-                    __4.BeginInit();
-                    __inner0.Children.Add(__4);
-                        var __inner4 = __4;
-                        __context.PushParent(__inner4);
-                            __context.ProvideTargetProperty = global::Avalonia.Controls.ContentControl.ContentProperty;
-                            var __binding4 = new BindingExtension("Right").ProvideValue(__context);
-                            __context.ProvideTargetProperty = null;
-                            __inner4.Bind(global::Avalonia.Controls.ContentControl.ContentProperty, __binding4);
-                            global::Avalonia.Controls.DockPanel.SetDock(__inner4, global::Avalonia.Controls.Dock.Right);
-                        __context.PopParent();
-                    __4.EndInit();
+                            var topBinding = new BindingExtension("Top").ProvideValue(context);
+                            context.ProvideTargetProperty = null;
+                            top.Bind(global::Avalonia.Controls.ContentControl.ContentProperty, topBinding);
+                            global::Avalonia.Controls.DockPanel.SetDock(top, global::Avalonia.Controls.Dock.Top);
+                        context.PopParent();
+                    top.EndInit();
+                    var bottom = new Avalonia.Controls.ContentControl();
+                    bottom.BeginInit();
+                    dropRoot.Children.Add(bottom);
+                        context.PushParent(bottom);
+                            context.ProvideTargetProperty = global::Avalonia.Controls.ContentControl.ContentProperty;
+                            var bottomBinding = new BindingExtension("Bottom").ProvideValue(context);
+                            context.ProvideTargetProperty = null;
+                            bottom.Bind(global::Avalonia.Controls.ContentControl.ContentProperty, bottomBinding);
+                            global::Avalonia.Controls.DockPanel.SetDock(bottom, global::Avalonia.Controls.Dock.Bottom);
+                        context.PopParent();
+                    bottom.EndInit();
+                    var left = new Avalonia.Controls.ContentControl();
+                    left.BeginInit();
+                    dropRoot.Children.Add(left);
+                        context.PushParent(left);
+                            context.ProvideTargetProperty = global::Avalonia.Controls.ContentControl.ContentProperty;
+                            var leftBinding = new BindingExtension("Left").ProvideValue(context);
+                            context.ProvideTargetProperty = null;
+                            left.Bind(global::Avalonia.Controls.ContentControl.ContentProperty, leftBinding);
+                            global::Avalonia.Controls.DockPanel.SetDock(left, global::Avalonia.Controls.Dock.Left);
+                        context.PopParent();
+                    left.EndInit();
+                    var right = new Avalonia.Controls.ContentControl();
+                    right.BeginInit();
+                    dropRoot.Children.Add(right);
+                        context.PushParent(right);
+                            context.ProvideTargetProperty = global::Avalonia.Controls.ContentControl.ContentProperty;
+                            var rightBinding = new BindingExtension("Right").ProvideValue(context);
+                            context.ProvideTargetProperty = null;
+                            right.Bind(global::Avalonia.Controls.ContentControl.ContentProperty, rightBinding);
+                            global::Avalonia.Controls.DockPanel.SetDock(right, global::Avalonia.Controls.Dock.Right);
+                        context.PopParent();
+                    right.EndInit();
                     // The carousel is added last because DockPanel gives its last child the space
                     // left after the four edge slots. Moving it earlier would dock it to an edge
                     // and leave a slot filling the centre.
-                    var __5 = new Avalonia.Controls.Carousel();
-                    __5.BeginInit();
-                    __inner0.Children.Add(__5);
-                        var __inner5 = __5;
-                        __context.PushParent(__inner5);
-                            __context.ProvideTargetProperty = global::Avalonia.Controls.ItemsControl.ItemsProperty;
-                            var __binding5 = new BindingExtension("VisibleDockables").ProvideValue(__context);
-                            __context.ProvideTargetProperty = null;
-                            __inner5.Bind(global::Avalonia.Controls.ItemsControl.ItemsProperty, __binding5);
-                            __context.ProvideTargetProperty = global::Avalonia.Controls.Primitives.SelectingItemsControl.SelectedItemProperty;
+                    var carousel = new Avalonia.Controls.Carousel();
+                    carousel.BeginInit();
+                    dropRoot.Children.Add(carousel);
+                        context.PushParent(carousel);
+                            context.ProvideTargetProperty = global::Avalonia.Controls.ItemsControl.ItemsProperty;
+                            var itemsBinding = new BindingExtension("VisibleDockables").ProvideValue(context);
+                            context.ProvideTargetProperty = null;
+                            carousel.Bind(global::Avalonia.Controls.ItemsControl.ItemsProperty, itemsBinding);
+                            context.ProvideTargetProperty = global::Avalonia.Controls.Primitives.SelectingItemsControl.SelectedItemProperty;
                             // TwoWay lets a selection change inside the carousel write back to
                             // ActiveDockable, in addition to following it. If this were one-way,
                             // the control and the model could show different active items.
-                            var __binding6 = new BindingExtension("ActiveDockable") { Mode = BindingMode.TwoWay }.ProvideValue(__context);
-                            __context.ProvideTargetProperty = null;
-                            __inner5.Bind(global::Avalonia.Controls.Primitives.SelectingItemsControl.SelectedItemProperty, __binding6);
+                            var activeDockableBinding = new BindingExtension("ActiveDockable") { Mode = BindingMode.TwoWay }.ProvideValue(context);
+                            context.ProvideTargetProperty = null;
+                            carousel.Bind(global::Avalonia.Controls.Primitives.SelectingItemsControl.SelectedItemProperty, activeDockableBinding);
                             // The carousel keeps every visible dockable realized rather than
                             // recreating item views on each switch, so content state survives when
                             // the active item changes.
-                            __inner5.IsVirtualized = false;
-                        __context.PopParent();
-                    __5.EndInit();
-                    __context.PopParent();
-                    __inner0.EndInit();
-                    return __context.IntermediateRoot;
+                            carousel.IsVirtualized = false;
+                        context.PopParent();
+                    carousel.EndInit();
+                    context.PopParent();
+                    dropRoot.EndInit();
+                    return context.IntermediateRoot;
                 }
             }
         }
@@ -173,32 +168,32 @@ namespace CompiledAvaloniaXaml
             /// Each call returns a new Border. Its look comes entirely from the control it
             /// templates.
             /// </summary>
-            static public object Build(IServiceProvider _)
+            static public object Build(IServiceProvider serviceProvider)
             {
-                var __context = new XamlIlContext.Context<Avalonia.Styling.Styles>(_, 
+                var context = new XamlIlContext.Context<Avalonia.Styling.Styles>(serviceProvider, 
                     new object[]
                     {
                         DockNamespaceProvider.Singleton
                     }, "avares://Dock.Avalonia.Themes.Default/DockPanelSplitter.xaml");
                 {
-                    var rootObjectProvider = (Avalonia.Markup.Xaml.IRootObjectProvider)_?.GetService(typeof(Avalonia.Markup.Xaml.IRootObjectProvider));
+                    var rootObjectProvider = (Avalonia.Markup.Xaml.IRootObjectProvider)serviceProvider?.GetService(typeof(Avalonia.Markup.Xaml.IRootObjectProvider));
                     if (rootObjectProvider != null)
-                        __context.RootObject = (Avalonia.Styling.Styles)rootObjectProvider.RootObject;
+                        context.RootObject = (Avalonia.Styling.Styles)rootObjectProvider.RootObject;
                 }
                 {
                     // The Border is the whole visual. Sizing and dragging are left to the
                     // templated splitter itself.
-                    __context.IntermediateRoot = new Avalonia.Controls.Border();
-                    var __border = (Avalonia.Controls.Border)__context.IntermediateRoot;
-                    __border.BeginInit();
+                    context.IntermediateRoot = new Avalonia.Controls.Border();
+                    var border = (Avalonia.Controls.Border)context.IntermediateRoot;
+                    border.BeginInit();
                         // TemplateBinding only resolves inside a control template. Background,
                         // border brush and thickness follow whatever is set on the splitter, so
                         // restyling the splitter needs no change here.
-                        __border.Bind(global::Avalonia.Controls.Border.BackgroundProperty, new Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BackgroundProperty).ProvideValue());
-                        __border.Bind(global::Avalonia.Controls.Border.BorderBrushProperty, new Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BorderBrushProperty).ProvideValue());
-                        __border.Bind(global::Avalonia.Controls.Border.BorderThicknessProperty, new Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BorderThicknessProperty).ProvideValue());
-                    __border.EndInit();
-                    return __context.IntermediateRoot;
+                        border.Bind(global::Avalonia.Controls.Border.BackgroundProperty, new Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BackgroundProperty).ProvideValue());
+                        border.Bind(global::Avalonia.Controls.Border.BorderBrushProperty, new Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BorderBrushProperty).ProvideValue());
+                        border.Bind(global::Avalonia.Controls.Border.BorderThicknessProperty, new Avalonia.Data.TemplateBinding(global::Avalonia.Controls.Primitives.TemplatedControl.BorderThicknessProperty).ProvideValue());
+                    border.EndInit();
+                    return context.IntermediateRoot;
                 }
             }
         }
