@@ -207,7 +207,7 @@ namespace CompiledAvaloniaXaml
             }
             /// <summary>
             /// The single shared instance is created once, when the type is first used. Singleton
-            /// is not reassigned anywhere in the code shown.
+            /// is not reassigned anywhere.
             /// </summary>
             static EmptyXmlNamespaceProvider()
             {
@@ -221,7 +221,7 @@ namespace CompiledAvaloniaXaml
         /// </summary>
         private class MetroWindowStylesBuilder {
                         /// <summary>
-                        /// serviceProvider may be null; the only shown use of it is guarded below.
+                        /// serviceProvider may be null; its only use is guarded below.
                         /// </summary>
                         public static object Build(IServiceProvider serviceProvider)
         {
@@ -229,12 +229,12 @@ namespace CompiledAvaloniaXaml
         // MetroWindow markup as its base. EmptyXmlNamespaceProvider.Singleton is set by that
         // type's static constructor before it is read here.
         var context = new XamlIlContext.Context<Avalonia.Styling.Styles>(serviceProvider, new object[]{EmptyXmlNamespaceProvider.Singleton}, "avares://Dock.Avalonia.Themes.Default/MetroWindow.xaml");
-                object __rootParent;
+                object rootObjectProvider;
         // RootObject is set only when a service provider is given and it supplies an
         // IRootObjectProvider. With a null provider, or one that lacks that service, RootObject
         // stays unset and the tree is still built.
-        if (serviceProvider != null && (__rootParent = serviceProvider.GetService(typeof(Avalonia.Markup.Xaml.IRootObjectProvider))) != null)
-        context.RootObject = (Avalonia.Styling.Styles)((Avalonia.Markup.Xaml.IRootObjectProvider)__rootParent).RootObject;
+        if (serviceProvider != null && (rootObjectProvider = serviceProvider.GetService(typeof(Avalonia.Markup.Xaml.IRootObjectProvider))) != null)
+        context.RootObject = (Avalonia.Styling.Styles)((Avalonia.Markup.Xaml.IRootObjectProvider)rootObjectProvider).RootObject;
         var border = new Avalonia.Controls.Border();
         // The border is stored as the intermediate root before its children are built. The method
         // returns context.IntermediateRoot rather than the local variable, so anything that
@@ -268,7 +268,7 @@ namespace CompiledAvaloniaXaml
         // Content follows the window's Content through the binding. Replacing the window's content
         // updates the presenter without rebuilding the template.
         Avalonia.AvaloniaObjectExtensions.Bind(presenter,
-        (Avalonia.StyledProperty<object>)Avalonia.Controls.Presenters.ContentPresenter.ContentProperty, new global::Avalonia.Data.TemplateBinding((Avalonia.StyledProperty<object>)Avalonia.Controls.ContentControl.ContentProperty).ProvideValue(), null);
+        Avalonia.Controls.Presenters.ContentPresenter.ContentProperty, new global::Avalonia.Data.TemplateBinding(Avalonia.Controls.ContentControl.ContentProperty).ProvideValue(), null);
         // The window's Padding becomes the presenter's Margin, which insets the content inside the
         // border. For example, a Padding of 4 leaves a 4-unit gap on each side between the border
         // edge and the content.

@@ -42,27 +42,27 @@ namespace CompiledAvaloniaXaml {
                     ((global::System.ComponentModel.ISupportInitialize)(root)).BeginInit();
                     global::Avalonia.Controls.StackPanel panel = (global::Avalonia.Controls.StackPanel)root;
                     context.PushParent(panel);
-                    ((global::Avalonia.StyledElement)panel).Name = "DragTool";
+                    panel.Name = "DragTool";
                     context.AvaloniaNameScope.Register("DragTool", panel);
                     global::Dock.Avalonia.DockProperties.SetIsDragArea(panel, true);
                     global::Dock.Avalonia.DockProperties.SetIsDropArea(panel, true);
-                    ((global::Avalonia.Controls.Panel)panel).Background = (global::Avalonia.Media.IBrush)new global::Avalonia.Media.BrushConverter().ConvertFrom(context, global::System.Globalization.CultureInfo.InvariantCulture, "Transparent");
+                    panel.Background = (global::Avalonia.Media.IBrush)new global::Avalonia.Media.BrushConverter().ConvertFrom(context, global::System.Globalization.CultureInfo.InvariantCulture, "Transparent");
                     panel.Orientation = global::Avalonia.Layout.Orientation.Horizontal;
                     panel.Spacing = 2;
 
                     global::Avalonia.Controls.TextBlock title = new global::Avalonia.Controls.TextBlock();
-                    ((global::System.ComponentModel.ISupportInitialize)(title)).BeginInit();
-                    ((global::Avalonia.Collections.AvaloniaList<global::Avalonia.Controls.IControl>)((global::Avalonia.Controls.Panel)panel).Children).Add(title);
+                    title.BeginInit();
+                    panel.Children.Add(title);
                     context.PushParent(title);
                     global::Avalonia.Markup.Xaml.MarkupExtensions.BindingExtension titleBinding = new global::Avalonia.Markup.Xaml.MarkupExtensions.BindingExtension("Title");
                     context.ProvideTargetProperty = global::Avalonia.Controls.TextBlock.TextProperty;
-                    var binding = (global::Avalonia.Data.Binding)titleBinding.ProvideValue(context);
+                    var binding = titleBinding.ProvideValue(context);
                     context.ProvideTargetProperty = null;
-                    global::Avalonia.AvaloniaObjectExtensions.Bind(((global::Avalonia.IAvaloniaObject)title), global::Avalonia.Controls.TextBlock.TextProperty, ((global::Avalonia.Data.IBinding)binding), ((global::System.Object)null));
-                    ((global::Avalonia.StyledElement)title).Classes = global::Avalonia.Controls.Classes.Parse("drag");
-                    ((global::Avalonia.Layout.Layoutable)title).Margin = global::Avalonia.Thickness.Parse("2");
+                    global::Avalonia.AvaloniaObjectExtensions.Bind(title, global::Avalonia.Controls.TextBlock.TextProperty, binding, null);
+                    title.Classes = global::Avalonia.Controls.Classes.Parse("drag");
+                    title.Margin = global::Avalonia.Thickness.Parse("2");
                     context.PopParent();
-                    ((global::System.ComponentModel.ISupportInitialize)(title)).EndInit();
+                    title.EndInit();
 
                     context.PopParent();
                     ((global::System.ComponentModel.ISupportInitialize)(root)).EndInit();
