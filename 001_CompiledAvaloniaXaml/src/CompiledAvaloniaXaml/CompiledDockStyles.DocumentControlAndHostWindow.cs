@@ -348,7 +348,7 @@ namespace CompiledAvaloniaXaml
             }
         }
 
-        public partial class EmptyXmlNamespaceProvider : IAvaloniaXamlIlXmlNamespaceInfoProvider
+        public partial class MetroWindowNamespaceProvider : IAvaloniaXamlIlXmlNamespaceInfoProvider
         {
             internal IReadOnlyDictionary<string, IReadOnlyList<AvaloniaXamlIlXmlNamespaceInfo>> _services;
             public static IAvaloniaXamlIlXmlNamespaceInfoProvider Singleton;

@@ -9,12 +9,12 @@ using Avalonia.Styling;
 namespace CompiledAvaloniaXaml
 {
     partial class CompiledDockStyles {
-        public partial class EmptyXmlNamespaceProvider : global::Avalonia.Markup.Xaml.XamlIl.Runtime.IAvaloniaXamlIlXmlNamespaceInfoProvider {
+        public partial class MetroWindowNamespaceProvider : global::Avalonia.Markup.Xaml.XamlIl.Runtime.IAvaloniaXamlIlXmlNamespaceInfoProvider {
             /// <summary>
             /// Maps each XML prefix in the markup to the CLR namespaces and assemblies it may refer
             /// to.
             /// </summary>
-            public EmptyXmlNamespaceProvider()
+            public MetroWindowNamespaceProvider()
             {
                 // A prefix maps to a list because one namespace can span assemblies.
                 // Avalonia.Controls appears for both Avalonia.Controls and Avalonia.Styling,
@@ -209,9 +209,9 @@ namespace CompiledAvaloniaXaml
             /// The single shared instance is created once, when the type is first used. Singleton
             /// is not reassigned anywhere.
             /// </summary>
-            static EmptyXmlNamespaceProvider()
+            static MetroWindowNamespaceProvider()
             {
-                Singleton = new EmptyXmlNamespaceProvider();
+                Singleton = new MetroWindowNamespaceProvider();
             }
         }
         /// <summary>
@@ -226,9 +226,9 @@ namespace CompiledAvaloniaXaml
                         public static object Build(IServiceProvider serviceProvider)
         {
         // The context carries the namespace provider used to resolve prefixes, plus the URI of the
-        // MetroWindow markup as its base. EmptyXmlNamespaceProvider.Singleton is set by that
+        // MetroWindow markup as its base. MetroWindowNamespaceProvider.Singleton is set by that
         // type's static constructor before it is read here.
-        var context = new XamlIlContext.Context<Avalonia.Styling.Styles>(serviceProvider, new object[]{EmptyXmlNamespaceProvider.Singleton}, "avares://Dock.Avalonia.Themes.Default/MetroWindow.xaml");
+        var context = new XamlIlContext.Context<Avalonia.Styling.Styles>(serviceProvider, new object[]{MetroWindowNamespaceProvider.Singleton}, "avares://Dock.Avalonia.Themes.Default/MetroWindow.xaml");
                 object rootObjectProvider;
         // RootObject is set only when a service provider is given and it supplies an
         // IRootObjectProvider. With a null provider, or one that lacks that service, RootObject
@@ -290,7 +290,7 @@ namespace CompiledAvaloniaXaml
         
         
         /// <summary>
-        /// Holds the same prefix table as EmptyXmlNamespaceProvider. A change to one table does not
+        /// Holds the same prefix table as MetroWindowNamespaceProvider. A change to one table does not
         /// carry over to the other.
         /// </summary>
         public class XmlNamespaceProvider2 : global::Avalonia.Markup.Xaml.XamlIl.Runtime.IAvaloniaXamlIlXmlNamespaceInfoProvider {
@@ -311,7 +311,7 @@ namespace CompiledAvaloniaXaml
             public XmlNamespaceProvider2()
             {
                 // Same three prefixes and the same entries, in the same order, as the table in
-                // EmptyXmlNamespaceProvider.
+                // MetroWindowNamespaceProvider.
                 _services = new Dictionary<string, IReadOnlyList<global::Avalonia.Markup.Xaml.XamlIl.Runtime.AvaloniaXamlIlXmlNamespaceInfo>>
                 {
                     // Entries are kept in the order given. Duplicate namespace names from
