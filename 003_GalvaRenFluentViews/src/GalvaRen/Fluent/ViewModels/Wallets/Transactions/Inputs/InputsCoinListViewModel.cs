@@ -14,7 +14,7 @@ public class InputsCoinListViewModel : ViewModelBase
 	public InputsCoinListViewModel(IReadOnlyList<InputsCoinViewModel> inputs)
 	{
 		var header = new InputsCoinViewModel(inputs.Count == 1 ? "1 input" : $"{inputs.Count} inputs", inputs);
-		var source = new HierarchicalTreeDataGridSource<InputsCoinViewModel>([header])
+		TreeDataGridSource = new HierarchicalTreeDataGridSource<InputsCoinViewModel>([header])
 		{
 			Columns =
 			{
@@ -23,7 +23,6 @@ public class InputsCoinListViewModel : ViewModelBase
 				Column<AnonymityScoreColumnView>(GridLength.Auto),
 			}
 		};
-		TreeDataGridSource = source;
 	}
 
 	public ITreeDataGridSource TreeDataGridSource { get; }

@@ -14,7 +14,7 @@ public class OutputsCoinListViewModel : ViewModelBase
 	public OutputsCoinListViewModel(IReadOnlyList<OutputsCoinViewModel> outputs)
 	{
 		var header = new OutputsCoinViewModel(outputs.Count == 1 ? "1 output" : $"{outputs.Count} outputs", outputs);
-		var source = new HierarchicalTreeDataGridSource<OutputsCoinViewModel>([header])
+		TreeDataGridSource = new HierarchicalTreeDataGridSource<OutputsCoinViewModel>([header])
 		{
 			Columns =
 			{
@@ -23,7 +23,6 @@ public class OutputsCoinListViewModel : ViewModelBase
 				Column<IsOwnIndicatorView>(GridLength.Auto),
 			}
 		};
-		TreeDataGridSource = source;
 	}
 
 	public ITreeDataGridSource TreeDataGridSource { get; }
