@@ -6,7 +6,6 @@ using GalvaRen.Fluent.Models.Wallets;
 using GalvaRen.Fluent.ViewModels.Navigation;
 using GalvaRen.Fluent.ViewModels.Wallets.Advanced;
 using GalvaRen.Fluent.ViewModels.Wallets.Advanced.WalletInfo;
-using GalvaRen.Fluent.ViewModels.Wallets.Settings;
 using GalvaRen.Fluent.ViewModels.Wallets.CoinJoinPayment;
 using GalvaRen.Fluent.ViewModels.Wallets.Home.History;
 using GalvaRen.Fluent.ViewModels.Wallets.Home.Tiles;
