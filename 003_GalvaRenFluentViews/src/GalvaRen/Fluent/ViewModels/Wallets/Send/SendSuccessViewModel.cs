@@ -1,4 +1,3 @@
-
 namespace GalvaRen.Fluent.ViewModels.Wallets.Send;
 
 public class SendSuccessViewModel : SuccessViewModel
