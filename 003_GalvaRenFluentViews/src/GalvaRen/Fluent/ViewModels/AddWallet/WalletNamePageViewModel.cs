@@ -1,12 +1,13 @@
 using System.Reactive.Linq;
 using GalvaRen.Fluent.ViewModels.Navigation;
+using GalvaRen.Wallets;
 using ReactiveUI;
 
 namespace GalvaRen.Fluent.ViewModels.AddWallet;
 
 public class WalletNamePageViewModel : RoutableViewModel
 {
-	public const int WalletNameMaxLength = 100;
+	public const int WalletNameMaxLength = WalletManager.MaxNameLength;
 
 	private string _walletName = "";
 
