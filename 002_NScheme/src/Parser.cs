@@ -1,15 +1,6 @@
 namespace NScheme;
 
-public abstract record ParseResult;
-
 /// <summary>
-/// Abstract, so only derived records exist; Rest compares by reference.
+/// Each parser reads the given token array and reports its outcome through ParseResult.
 /// </summary>
-public abstract record Success(
-    object Value,
-    Token[] Rest
-) : ParseResult;
-
-public record Failure(
-    string Error
-) : ParseResult;
+public delegate ParseResult Parser<T>(Token[] tokens);
