@@ -560,20 +560,20 @@ public static class Builtins
 
         // Parse tracks how much text each datum consumed so that several can
         // be read back from the same port one at a time.
-        DefN("read", _ =>
+        DefN("read", a =>
         {
-            var port = InputPortArg(_, 0);
+            var port = InputPortArg(a, 0);
             Value datum;
-            int length;
-            Parse.ReadDatum(port.Content, port.Pos, out datum, out length);
+            int newPos;
+            Parse.ReadDatum(port.Content, port.Pos, out datum, out newPos);
             // The value ReadDatum reports becomes the port's position for the next read.
-            port.Pos = length;
+            port.Pos = newPos;
             return datum;
         });
 
-        DefN("read-char", _ =>
+        DefN("read-char", a =>
         {
-            var port = InputPortArg(_, 0);
+            var port = InputPortArg(a, 0);
             // At the end of the content, read-char returns the eof object and the position does
             // not move. peek-char never moves it.
             return port.Pos < port.Content.Length
@@ -581,9 +581,9 @@ public static class Builtins
                 : Eof.Instance;
         });
 
-        DefN("peek-char", _ =>
+        DefN("peek-char", a =>
         {
-            var port = InputPortArg(_, 0);
+            var port = InputPortArg(a, 0);
             return port.Pos < port.Content.Length
                 ? new Character(port.Content[port.Pos])
                 : Eof.Instance;
