@@ -361,20 +361,20 @@ public static class Builtins
         // ---- i/o ----
         Define("display", 1, a =>
         {
-            TextWriter(a, 1).Write(Printer.Display(a[0]));
+            OutputWriter(a, 1).Write(Printer.Display(a[0]));
             return Unspecified.Instance;
         });
         Define("write", 1, a =>
         {
-            TextWriter(a, 1).Write(Printer.Print(a[0]));
+            OutputWriter(a, 1).Write(Printer.Print(a[0]));
             return Unspecified.Instance;
         });
         Define("write-char", 1, a =>
         {
-            TextWriter(a, 1).Write(Ch(a[0]));
+            OutputWriter(a, 1).Write(Ch(a[0]));
             return Unspecified.Instance;
         });
-        DefN("newline", a => { TextWriter(a, 0).Write('\n'); return Unspecified.Instance; });
+        DefN("newline", a => { OutputWriter(a, 0).Write('\n'); return Unspecified.Instance; });
         DefN("current-output-port", _ => new OutputPort("stdout", io.CurrentOut));
 
         // ---- control and higher-order functions ----
@@ -605,7 +605,7 @@ public static class Builtins
         LoadPrelude(env);
         return env;
 
-        System.IO.TextWriter TextWriter(Value[] a, int portArg)
+        TextWriter OutputWriter(Value[] a, int portArg)
         {
             // A trailing argument is used only when it is an output port. Anything else there
             // falls back to the current output.
