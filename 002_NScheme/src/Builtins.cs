@@ -234,7 +234,7 @@ public static class Builtins
         Define("string->list", 1, a =>
         {
             var items = new List<Value>();
-            items.AddRange(As<Str>(a[0]).Val.Select(c => (Value)new Character(c)));
+            items.AddRange(As<Str>(a[0]).Val.Select(c => new Character(c)));
             return SExpr.FromArray(items);
         });
         Define("list->string", 1, a => new Str(new string(
@@ -809,10 +809,9 @@ public static class Builtins
         for (var i = 0; i < n; i++)
         {
             var args = lists.Select(l => l[i]).ToArray();
-            Value op = a[0];
             acc = accumulatorFirst
-                ? Interpreter.Apply(op, [acc, .. args])
-                : Interpreter.Apply(op, [.. args, acc]);
+                ? Interpreter.Apply(a[0], [acc, .. args])
+                : Interpreter.Apply(a[0], [.. args, acc]);
         }
         return acc;
     }
@@ -827,8 +826,7 @@ public static class Builtins
         for (var i = n - 1; i >= 0; i--)
         {
             var args = lists.Select(l => l[i]).ToArray();
-            Value op = a[0];
-            acc = Interpreter.Apply(op, [.. args, acc]);
+            acc = Interpreter.Apply(a[0], [.. args, acc]);
         }
         return acc;
     }
