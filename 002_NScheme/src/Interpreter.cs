@@ -532,7 +532,7 @@ public static class Interpreter
         string[] ps = c.Params;
         // Fixed arity with at most 8 parameters uses the array-taking Env constructor. Rest
         // parameters and longer lists go through Define one by one.
-        if (c.Rest is null && ps.Length <= 8)
+        if (c.Rest is null && ps.Length <= Env.PromoteAt)
         {
             if (args.Length != ps.Length)
             {
