@@ -99,7 +99,7 @@ public static class Macros
             ? b as Value ?? throw new SchemeException("pattern variable '" + s.Name + "' used at the wrong ellipsis depth")
             : new Symbol(Hygiene.Rename(s.Name, id)),
         Pair => InstantiateList(tmpl, binds, id),
-        Vector v => new Vector(SExpr.ToArray(InstantiateList(SExpr.FromArray(v.Items), binds, id)).ToArray()),
+        Vector v => new Vector(SExpr.ToArray(InstantiateList(SExpr.FromArray(v.Items), binds, id))),
         _ => tmpl,
     };
 
