@@ -189,10 +189,10 @@ public static class Builtins
         Define("inexact", 1, a => Num.ToInexact(N(a[0])));
         Define("exact", 1, a => Num.ToExact(N(a[0])));
 
-        // A radix of 2, 8 or 16 selects the #b/#o/#x prefix; any other parses as written.
         Define("number->string", 1, a => new Str(a.Length > 1
             ? Num.ToStringRadix(N(a[0]), Idx(a[1]))
             : Num.Format(N(a[0]))));
+        // A radix of 2, 8 or 16 selects the #b/#o/#x prefix; any other parses as written.
         Define("string->number", 1, a =>
         {
             var text = As<Str>(a[0]).Val;

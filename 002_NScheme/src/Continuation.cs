@@ -12,10 +12,10 @@ public sealed record Continuation(object Tag) : Value;
 /// </summary>
 public sealed class ContinuationSignal(object tag, Value value) : Exception
 {
+    public object Tag { get; } = tag;
     /// <summary>
     /// Value that the interrupted call/cc expression yields once the frame with the matching tag
     /// catches this signal.
     /// </summary>
-    public object Tag { get; } = tag;
     public Value Value { get; } = value;
 }
