@@ -31,7 +31,7 @@ public class WalletModel : IWalletModel
 
 			last = state;
 			_balances.OnNext(new Amount(wallet.Balance));
-			_transactions.OnNext(wallet.Transactions.Select(t => new TransactionModel(t, GetType(t))).ToList());
+			_transactions.OnNext(wallet.Transactions.Select(t => new TransactionModel(t, GetTransactionType(t))).ToList());
 		});
 	}
 
@@ -60,7 +60,7 @@ public class WalletModel : IWalletModel
 		}
 	}
 
-	private TransactionType GetType(WalletTransaction transaction)
+	private TransactionType GetTransactionType(WalletTransaction transaction)
 	{
 		if (Wallet.File.TransactionKinds.TryGetValue(transaction.Id.ToString(), out var kind) && Enum.TryParse<TransactionType>(kind, out var type))
 		{
