@@ -72,8 +72,7 @@ public class Dialog : ContentControl
 	protected override void OnSizeChanged(SizeChangedEventArgs e)
 	{
 		base.OnSizeChanged(e);
-		var size = e.NewSize;
-		PseudoClasses.Set(":fullscreen", size.Height < FullScreenHeightThreshold);
+		PseudoClasses.Set(":fullscreen", e.NewSize.Height < FullScreenHeightThreshold);
 		// A dialog given no size thresholds is a compact one that takes the size of its content.
 		PseudoClasses.Set(":compact", double.IsNaN(IncreasedWidthThreshold) || double.IsNaN(IncreasedHeightThreshold));
 	}
