@@ -16,6 +16,6 @@ public class Dialogs : UserControl
 	/// </summary>
 	private void InitializeComponent()
 	{
-		global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load((object)(Dialogs)this);
+		global::Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
 	}
 }
