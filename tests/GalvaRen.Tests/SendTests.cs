@@ -65,9 +65,10 @@ public class SendTests
 		chain.Pay(wallet.GetAddress(keys[0]), Money.Coins(0.3m));
 		keys[0].IsUsed = true;
 		chain.Pay(wallet.GetAddress(wallet.GetNextKey(ScriptType.SegWit, isInternal: false)), Money.Coins(0.2m));
+		chain.Pay(wallet.GetAddress(wallet.GetNextKey(ScriptType.SegWit, isInternal: false)), Money.Coins(0.05m));
 		chain.Mine();
 		page.WalletModel.Synchronize();
-		await WaitAsync(() => wallet.Coins.Count == 2);
+		await WaitAsync(() => wallet.Coins.Count == 3);
 
 		page.Actions.Single(a => a.Title == "Send").Command.Execute(null);
 		var send = Assert.IsType<SendViewModel>(main.DialogScreen.CurrentPage);
@@ -83,14 +84,28 @@ public class SendTests
 		send.AmountBtc = "0.1";
 		Assert.Equal((0.1m * Services.UsdExchangeRate.Value).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), send.AmountUsd);
 		send.Label = "Bob";
-		send.ManualControlCommand.Execute().Subscribe();
-		var coins = Assert.IsType<ManualControlDialogViewModel>(main.DialogScreen.CurrentPage);
-		Show(coins);
-		coins.CoinList.Coins.Single(c => c.Coin.Amount == Money.Coins(0.2m)).IsSelected = true;
-		Assert.Equal(Money.Coins(0.2m), (await coins.SelectedAmount.FirstAsync()).Btc);
-		coins.NextCommand!.Execute(null);
-		await WaitAsync(() => send.SelectedCoinsText != "");
-		send.NextCommand.Execute(null);
+		async Task ChooseCoinAndContinueAsync(decimal btc)
+		{
+			send.ManualControlCommand.Execute().Subscribe();
+			var coins = Assert.IsType<ManualControlDialogViewModel>(main.DialogScreen.CurrentPage);
+			Show(coins);
+			foreach (var coin in coins.CoinList.Coins)
+			{
+				coin.IsSelected = coin.Coin.Amount == Money.Coins(btc);
+			}
+
+			Assert.Equal(Money.Coins(btc), (await coins.SelectedAmount.FirstAsync()).Btc);
+			var chosenBefore = send.SelectedCoinsText;
+			coins.NextCommand!.Execute(null);
+			await WaitAsync(() => send.SelectedCoinsText != chosenBefore);
+			send.NextCommand.Execute(null);
+		}
+
+		// Too few coins chosen: refused. More chosen: the amount is checked afresh and the payment goes on.
+		await ChooseCoinAndContinueAsync(0.05m);
+		Assert.Contains("more than the 0.05", send.GetErrors(nameof(send.AmountBtc)).Cast<string>().Single());
+		Assert.IsType<SendViewModel>(main.DialogScreen.CurrentPage);
+		await ChooseCoinAndContinueAsync(0.2m);
 
 		var fee = Assert.IsType<SendFeeViewModel>(main.DialogScreen.CurrentPage);
 		Show(fee);
@@ -122,7 +137,7 @@ public class SendTests
 		Assert.InRange(feeRate, 2.9m, 3.1m);
 		var change = sent.Outputs.Single(o => o.ScriptPubKey != destination.ScriptPubKey);
 		Assert.Contains(wallet.Coins, c => c.Coin.TxOut.ScriptPubKey == change.ScriptPubKey && c.Key.IsInternal);
-		Assert.Equal(Money.Coins(0.4m) - (Money.Coins(0.2m) - sent.TotalOut), wallet.Balance);
+		Assert.Equal(Money.Coins(0.45m) - (Money.Coins(0.2m) - sent.TotalOut), wallet.Balance);
 		Assert.Contains("Bob", wallet.Transactions.Single(t => t.Id == sent.GetHash()).Labels);
 		receiver.Synchronize();
 		Assert.Equal(Money.Coins(0.1m), receiver.Balance);

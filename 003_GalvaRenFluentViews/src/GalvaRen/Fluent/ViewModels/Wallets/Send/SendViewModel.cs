@@ -116,6 +116,7 @@ public class SendViewModel : RoutableViewModel
 		{
 			_info.AllowedCoins = coins;
 			_info.IsManualSelection = true;
+			SetError(nameof(AmountBtc), null);
 			SelectedCoinsText = $"{coins.Count} coin(s) chosen: {coins.Select(c => c.Amount).Sum().ToDecimal(MoneyUnit.BTC)} BTC";
 		}
 	}
